@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EmptyBehaviour : MonoBehaviour
+{
+    // Метод Start не нужен, так как этот класс бездействует
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class FPSDebug : MonoBehaviour
+{
+    // Отключаем самих себя при старте
+    private void Start()
+    {
+        gameObject.SetActive(false);
+    }
+}

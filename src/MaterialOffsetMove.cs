@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class MaterialOffsetMove : MonoBehaviour
+{
+    public Material Material;
+    public Vector2 MoveSpeed = Vector2.zero;
+
+    private void Awake()
+    {
+        MeshRenderer renderer = GetComponent<MeshRenderer>();
+        if (Material == null)
+        {
+            enabled = false;
+            return;
+        }
+    }
+
+    private void FixedUpdate()
+    {
+        Material.mainTextureOffset += MoveSpeed;
+    }
+}
