@@ -23,7 +23,7 @@ public class ClanRow : MonoBehaviour
     private Action<ClanWindow.ClanSnapshot> onClick;
     private ClanWindow.ClanSnapshot clanSnapshot;
 
-    public void Show(int place, int experience, ClanWindow.ClanSnapshot clanSnapshot, Color fieldColor, Transform playerBorder, Action<ClanWindow.ClanSnapshot> onClick)
+    public void Show(int place, int experience, ClanWindow.ClanSnapshot clanSnapshot, Color fieldColor, Transform playerBorder, Action<ClanWindow.ClanSnapshot> onClick = null)
     {
         this.clanSnapshot = clanSnapshot;
         this.onClick = onClick;

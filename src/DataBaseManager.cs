@@ -53,7 +53,7 @@ public static class DataBaseManager
                     case "tank":
                         PlayerParams.TankID = Convert.ToInt32(data[i]);
                         if(TankParamsList.Instant.TankParams.Length <= PlayerParams.TankID
-                            || (TankParamsList.GetTank(PlayerParams.TankID).Requirements.Type == TechTreeElement.RequirementsType.None && TankParamsList.GetTank(PlayerParams.TankID).Requirements.Value < 0)) PlayerParams.TankID = 0;
+                            || (TankParamsList.GetTank(PlayerParams.TankID).Requirements.Type == RequirementType.ReqType.None && TankParamsList.GetTank(PlayerParams.TankID).Requirements.Value < 0)) PlayerParams.TankID = 0;
                         break;
                     case "tech":
                         Technologies = StringToMass(data[i]);

@@ -297,7 +297,7 @@ public class DeathmatchStatistics : MonoBehaviour
         gameObject.SetActive(true);
         if (showType == ShowTypeEnum.Result && ShowHideMoves.Length > 0)
         {
-            if (ShowHideMoves[0].isActiveAndEnabled) SolbetiaController.ShowAd(); else ShowHideMoves[0].OnShow = SolbetiaController.ShowAd;
+            if (ShowHideMoves[0].isActiveAndEnabled) HungarController.ShowAd(); else ShowHideMoves[0].OnShow = HungarController.ShowAd;
         }
         for (int i = 0; i < ShowHideMoves.Length; i++)
         {
@@ -361,7 +361,7 @@ public class DeathmatchStatistics : MonoBehaviour
                     {
                         PlayerBorder.SetParent(Elements[index].transform);
                         PlayerBorder.localPosition = Vector3.zero;
-                        if (_playerPlace >= 0 && _playerPlace != i && !PolygonTutorial.isActive && SolbetiaTutorial.GetStep() > 11)
+                        if (_playerPlace >= 0 && _playerPlace != i && !PolygonTutorial.isActive && HungarTutorial.GetStep() > 11)
                         {
                             string pos = (i + 1).ToString() + (Localizator.GetLanguage() == SystemLanguage.Russian ? "ом" : "th");
                             if (i == 0)

@@ -4,6 +4,8 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
+namespace FightUI
+{
 public class FightMessages : MonoBehaviour
 {
     private static FightMessages _instance = null;    
@@ -108,4 +110,5 @@ public class FightMessages : MonoBehaviour
         _initialized = false;
         _instance = null;
     }
+}
 }

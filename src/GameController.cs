@@ -280,7 +280,7 @@ public class GameController : MonoBehaviour
         for (int i = 0; i < WorldMissionController.SecondaryTargets.Length; i++)
         {
             if (!WorldMissionController.SecondaryTargets[i].Completed &&
-                WorldMissionController.SecondaryTargets[i].TargetAction == WorldMissionController.MissionTarget.ActionType.Desroy)
+                WorldMissionController.SecondaryTargets[i].TargetAction == WorldMissionController.MissionTarget.ActionType.Destroy)
             {
                 if (WorldMissionController.SecondaryTargets[i].Target.Count(x => x.isActive) == 0)
                 {
@@ -360,7 +360,7 @@ public class GameController : MonoBehaviour
         int missionTargetsCount = WorldMissionController.Targets.Count(x => x.TargetAction == WorldMissionController.MissionTarget.ActionType.Destroy);
         if (missionTargetsCount > 0)
         {
-            if (WorldMissionController.Targets.Count(x => x.TargetAction == WorldMissionController.MissionTarget.ActionType.Desroy && x.Target.Any(t => t.isActive)) > 0)
+            if (WorldMissionController.Targets.Count(x => x.TargetAction == WorldMissionController.MissionTarget.ActionType.Destroy && x.Target.Any(t => t.isActive)) > 0)
             {
                 return;
             }

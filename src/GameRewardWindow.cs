@@ -493,7 +493,7 @@ public class GameRewardWindow : MonoBehaviour {
                 StaticData.Save();
                 _bonusReward = true;
                 GetReward();
-            }, null).SetAdsRewardShowed);
+            }).SetAdsRewardShowed);
         } else {
             PopupWindow.Show(Localizator.s("video_ad"), Localizator.s("video_ad_not_ready"), 1, delegate () {
                 PopupWindow.HideStatic();

@@ -103,8 +103,8 @@ public class HungarChat : MonoBehaviour
             builder.ToString(),
             method,
             false,
-            commandTimeout:2,
-            label: "chat"
+            timeoutDelay:2,
+            title: "chat"
         );
         DataBaseManager.ExecuteSQLCommand(sqlCommand);
     }
@@ -183,9 +183,9 @@ public class HungarChat : MonoBehaviour
         SQLCommandSendOnly sqlCommand = new SQLCommandSendOnly(
             builder.ToString(),
             null,
-            showError: false,
-            commandTimeout: 2,
-            label: "chat_send"
+            usePost: false,
+            timeoutDelay: 2,
+            title: "chat_send"
         );
         DataBaseManager.ExecuteSQLCommand(sqlCommand);
         inputField.text = string.Empty;

@@ -5,6 +5,15 @@ using UnityEngine;
 
 public static class HungarChatData
 {
+    /// <summary>The kinds of chat message, as ChatMessage.Type holds them.</summary>
+    public static class MessageType
+    {
+        public const int General = 0;
+        public const int Player = 1;
+        public const int Clan = 2;
+        public const int System = 3;
+    }
+
     public static List<ChatMessage> CommonMessages = new List<ChatMessage>();
     public static long LastCommonId = -1;
     public static Event<long> CommonMessagesChanged = new Event<long>();

@@ -10,6 +10,10 @@ public class HungarTutorial : TutorialController
 {
     public const int LastStep = 13;
     public static TutorialState State = TutorialState.Default;
+    public enum Steps
+    {
+        SecondPurchases = LastStep
+    }
     public enum TutorialState
     {
         Default,

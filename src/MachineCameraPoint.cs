@@ -5,7 +5,8 @@ public class MachineCameraPoint : MonoBehaviour
     public enum CameraType
     {
         Tank,
-        Plane
+        Plane,
+        WorldAim
     }
     public CameraType Type;
     public Transform CameraPosition;

@@ -49,7 +49,7 @@ public class TankController : MapActiveObject
 		PlayerParams playerParams,
 		int[] technologies,
 		TankPhysics.GetMoveDirection controlInput,
-		bool isBot,
+		bool isBot = false,
 		float healthCoef = 1f,
 		float damageCoef = 1f
 	)
@@ -134,7 +134,7 @@ public class TankController : MapActiveObject
 	
 	private void OnCollisionEnter(Collision collision)
 	{
-		if (collision.collider.IsGroundCollider())
+		if (WorldController.IsGroundCollider(collision.collider))
 		{
 			grounded = true;
 
@@ -237,7 +237,7 @@ public class TankController : MapActiveObject
 	}
 
 	private void OnCollisionExit(Collision collision) {
-		if (collision.collider.IsGroundCollider()) {
+		if (WorldController.IsGroundCollider(collision.collider)) {
 			grounded = false;
 			return;
 		}

@@ -81,7 +81,7 @@ public class TankPhysics : MonoBehaviour
 		rightTrack.Init();
 		leftTrack.Init();
 
-		if (_tankController.Type != ObjectType.CurrentPlayer)
+		if (_tankController.Type != DestroybleObject.ObjectType.CurrentPlayer)
 		{
 			if (moveDirectionArrow != null)
 			{
@@ -154,7 +154,7 @@ public class TankPhysics : MonoBehaviour
 
 		soundManager.Refresh(dir);
 
-		if (_tankController.Type == ObjectType.CurrentPlayer)
+		if (_tankController.Type == DestroybleObject.ObjectType.CurrentPlayer)
 		{
 			if (Mathf.Abs(dir.x) < 0.01f)
 			{

@@ -462,6 +462,15 @@ public class Technology
         public TechnologyLevel[] Levels; 
     }
 
+    /// <summary>The bonuses of each level, and the bot level that a level asks for.</summary>
+    public BonusLevel[] Levels;
+
+    [Serializable] public class BonusLevel
+    {
+        public Bonus[] Bonuses;
+        public int LevelReq;
+    }
+
     [Serializable] public class TechnologyLevel
     {
         public TankStat[] TankStats;

@@ -176,7 +176,7 @@ public class WorldController : MonoBehaviour
         {
             TankDuelistMapActiveList.Add(TankDuelistList[i].MapActiveObject);
 
-            if (_currentMission.Type == BotMission.MissionType.FFA)
+            if (_currentMission.Type == Mission.MissionType.Deathmatch)
             {
                 TankDuelistMapActiveList[i].MyFaction = DestroybleObject.Faction.None;
             }

@@ -1,0 +1,59 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The join or leave button of the shown clan.</summary>
+public class ClanJoinField : MonoBehaviour
+{
+    public Text ButtonText;
+
+    private ClanWindow.ClanSnapshot clan;
+    private bool leave;
+
+    public void ShowJoin(ClanWindow.ClanSnapshot clan)
+    {
+        Show(clan, false);
+    }
+
+    public void ShowLeave(ClanWindow.ClanSnapshot clan)
+    {
+        Show(clan, true);
+    }
+
+    private void Show(ClanWindow.ClanSnapshot clan, bool leave)
+    {
+        this.clan = clan;
+        this.leave = leave;
+        ButtonText.text = Localizator.s(leave ? "clan_leave" : "clan_join").ToUpper();
+        gameObject.SetActive(true);
+    }
+
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>The button's tap: joins or leaves the clan on the server.</summary>
+    public void Click()
+    {
+        if (clan == null || !DataBasePing.IsOnline) return;
+        var joined = clan;
+        if (leave)
+        {
+            DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from leaveClan($1);", (c, d) =>
+            {
+                if (c == null) return;
+                ClanWindow.ResetMyClan();
+                ClanWindow.ForceRefresh();
+            }) { Values = new[] { GameCenterManager.PlayerID } });
+        }
+        else
+        {
+            DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from joinClan($1, $2);", (c, d) =>
+            {
+                if (c == null || d == null || d.Count == 0 || d[0][0] != "t") return;
+                ClanWindow.SetMyClan(joined);
+                ClanWindow.ForceRefresh();
+            }) { Values = new[] { GameCenterManager.PlayerID, joined.Id } });
+        }
+    }
+}

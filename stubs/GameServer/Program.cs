@@ -1,0 +1,121 @@
+// Stand-in for the game's server. It listens on 127.0.0.1 at GAME_SERVER_PORT and takes the client's
+// ".../v3.php?req=<SQL>&time=..&hash=.." requests by GET (or req in a POST form), as a web server or as
+// the HTTP proxy that the client's http_proxy names. It runs the SQL on PostgreSQL (GAME_DB), binding the
+// values v1, v2, ... that the request carries to the placeholders $1, $2, ..., and answers with the column
+// names on the first line and a line for each row, tab-separated; an error gives an empty body.
+// It does not check the hash. Any other request gets 404.
+using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Npgsql;
+
+var port = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8765");
+var db = Environment.GetEnvironmentVariable("GAME_DB") ?? "Host=127.0.0.1;Username=postgres;Password=postgres;Database=game";
+using var source = NpgsqlDataSource.Create(db);
+var listener = new TcpListener(IPAddress.Loopback, port);
+listener.Start();
+Console.WriteLine($"Game server on 127.0.0.1:{port}");
+while (true)
+{
+    var client = await listener.AcceptTcpClientAsync();
+    _ = Task.Run(() => Serve(client));
+}
+
+async Task Serve(TcpClient client)
+{
+    using (client)
+    {
+        try
+        {
+            var stream = client.GetStream();
+            var (method, target, headers, body) = await ReadRequest(stream);
+            if (method == null) return;
+            var uri = target.StartsWith("http") ? new Uri(target) : new Uri("http://localhost" + target);
+            if (method == "CONNECT" || !uri.AbsolutePath.EndsWith("/v3.php"))
+            {
+                await Answer(stream, 404, "");
+                return;
+            }
+            var form = Parse(uri.Query.TrimStart('?'));
+            if (method == "POST") foreach (var pair in Parse(body)) form[pair.Key] = pair.Value;
+            await Answer(stream, 200, form.TryGetValue("req", out var sql) ? await Run(sql, form) : "");
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("Request failed: " + e.Message);
+        }
+    }
+}
+
+async Task<string> Run(string sql, Dictionary<string, string> form)
+{
+    try
+    {
+        await using var command = source.CreateCommand(sql);
+        for (int i = 1; form.TryGetValue("v" + i, out var value); i++) command.Parameters.Add(new NpgsqlParameter { Value = value });
+        await using var reader = await command.ExecuteReaderAsync();
+        var result = new StringBuilder();
+        result.Append(string.Join('\t', Enumerable.Range(0, reader.FieldCount).Select(reader.GetName))).Append('\n');
+        while (await reader.ReadAsync())
+            result.Append(string.Join('\t', Enumerable.Range(0, reader.FieldCount).Select(i => Format(reader.GetValue(i))))).Append('\n');
+        return result.ToString();
+    }
+    catch (Exception e)
+    {
+        Console.WriteLine("SQL failed: " + e.Message + " in: " + sql);
+        return "";
+    }
+}
+
+static string Format(object value) => value switch
+{
+    DBNull => "",
+    bool b => b ? "t" : "f",
+    DateTime d => d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+    IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
+    _ => value.ToString().Replace('\t', ' ').Replace('\n', ' ')
+};
+
+static Dictionary<string, string> Parse(string query)
+{
+    var result = new Dictionary<string, string>();
+    foreach (var part in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
+    {
+        var i = part.IndexOf('=');
+        var key = Uri.UnescapeDataString((i < 0 ? part : part[..i]).Replace('+', ' '));
+        result[key] = i < 0 ? "" : Uri.UnescapeDataString(part[(i + 1)..].Replace('+', ' '));
+    }
+    return result;
+}
+
+static async Task<(string, string, Dictionary<string, string>, string)> ReadRequest(NetworkStream stream)
+{
+    var buffer = new List<byte>();
+    var one = new byte[1];
+    while (!(buffer.Count >= 4 && buffer[^1] == '\n' && buffer[^2] == '\r' && buffer[^3] == '\n' && buffer[^4] == '\r'))
+    {
+        if (await stream.ReadAsync(one) == 0) return (null, null, null, null);
+        buffer.Add(one[0]);
+    }
+    var lines = Encoding.ASCII.GetString(buffer.ToArray()).Split("\r\n");
+    var first = lines[0].Split(' ');
+    var headers = lines.Skip(1).Where(l => l.Contains(':')).ToDictionary(l => l[..l.IndexOf(':')].Trim().ToLowerInvariant(), l => l[(l.IndexOf(':') + 1)..].Trim());
+    var body = "";
+    if (headers.TryGetValue("content-length", out var length) && int.Parse(length) > 0)
+    {
+        var data = new byte[int.Parse(length)];
+        int read = 0;
+        while (read < data.Length) read += await stream.ReadAsync(data.AsMemory(read));
+        body = Encoding.UTF8.GetString(data);
+    }
+    return (first[0], first[1], headers, body);
+}
+
+static async Task Answer(NetworkStream stream, int status, string body)
+{
+    var bytes = Encoding.UTF8.GetBytes(body);
+    var head = $"HTTP/1.1 {status} {(status == 200 ? "OK" : "Not Found")}\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n";
+    await stream.WriteAsync(Encoding.ASCII.GetBytes(head));
+    await stream.WriteAsync(bytes);
+}
