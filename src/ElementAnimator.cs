@@ -43,6 +43,11 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator
 
     public virtual void Init()
     {
+        Prepare();
+    }
+
+    private void Prepare()
+    {
         if (initialized) return;
         initialized = true;
         group = GetComponent<CanvasGroup>();
@@ -65,7 +70,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator
 
     public virtual void Show()
     {
-        Init();
+        Prepare();
         if (sequence != null) sequence.Kill();
         _active = true;
         gameObject.SetActive(true);
@@ -85,7 +90,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator
 
     public virtual void Hide(Action onHide)
     {
-        Init();
+        Prepare();
         if (sequence != null) sequence.Kill();
         _active = false;
         sequence = DOTween.Sequence().SetUpdate(true);
@@ -101,7 +106,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator
 
     public virtual void InstantShow()
     {
-        Init();
+        Prepare();
         if (sequence != null) sequence.Kill();
         _active = true;
         transform.localPosition = showPosition;
@@ -111,7 +116,7 @@ public class ElementAnimator : MonoBehaviour, IElementAnimator
 
     public virtual void InstantHide()
     {
-        Init();
+        Prepare();
         if (sequence != null) sequence.Kill();
         _active = false;
         transform.localPosition = hidePosition;

@@ -33,6 +33,6 @@ public class InfoWindow : StaticWindow<InfoWindow>
     public void ToShop()
     {
         Hide();
-        ScreenController.Show<ShopWindow>(new object[] { param });
+        ScreenController.Show<ShopWindow>(new object[] { param == PlayerInfo.Param.Money ? ShopWindow.ShopType.Money : ShopWindow.ShopType.Gold });
     }
 }

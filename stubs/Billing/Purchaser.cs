@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Dordevel.Purchasing
 {
+    [Serializable]
     public class PurchaseInfo
     {
         public string Id;
@@ -17,13 +18,17 @@ namespace Dordevel.Purchasing
         /// <summary>Set by tests alone: purchases then end paid.</summary>
         public static bool PaidForTests;
 
+        /// <summary>The products that the game sets up for the store, from its view Resources/Prefab/Purchaser.</summary>
+        public PurchaseInfo[] Products = new PurchaseInfo[0];
+
         public static Purchaser Instance
         {
             get
             {
                 if (instance == null)
                 {
-                    instance = new GameObject("Purchaser").AddComponent<Purchaser>();
+                    var view = Resources.Load<GameObject>("Prefab/Purchaser");
+                    instance = view != null ? Instantiate(view).GetComponent<Purchaser>() : new GameObject("Purchaser").AddComponent<Purchaser>();
                     DontDestroyOnLoad(instance.gameObject);
                 }
                 return instance;
@@ -32,7 +37,7 @@ namespace Dordevel.Purchasing
 
         public static void SetOnBuyAction(Action<string> buy, Action<string> fail) { onBuy = buy; onFail = fail; }
 
-        public PurchaseInfo[] GetPurchasesInfo() => new PurchaseInfo[0];
+        public PurchaseInfo[] GetPurchasesInfo() => Products;
 
         public void BuyProductWithId(string id)
         {

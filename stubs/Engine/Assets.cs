@@ -218,34 +218,56 @@ namespace UnityEngine
     /// <summary>Builds views (prefabs) from JSON and makes the engine's scene roots.</summary>
     public static class Views
     {
-        /// <summary>Makes a scene root: a new active object carrying the component, with its fields filled as a view's are.</summary>
+        /// <summary>Fields that a view sets to null on purpose: they are not filled.</summary>
+        internal static readonly HashSet<(object, FieldInfo)> KeptNull = new HashSet<(object, FieldInfo)>();
+
+        /// <summary>The view of a component type, Resources/Views/&lt;type name&gt;, when there is one.</summary>
+        public static GameObject ViewOf(Type type) => File.Exists(Path.Combine(Resources.Root, "Views", type.Name + ".json")) ? Resources.Load<GameObject>("Views/" + type.Name) : null;
+
+        /// <summary>Makes a scene root: the component's view, or a new object carrying the component with its fields filled as a view's are.</summary>
         public static T MakeRoot<T>() where T : Component => (T)MakeRoot(typeof(T));
         public static Component MakeRoot(Type type)
         {
-            var node = new JsonObject { ["name"] = type.Name, ["components"] = new JsonArray(new JsonObject { ["type"] = type.FullName }) };
-            var asset = Build(node);
+            var asset = ViewOf(type) ?? Build(new JsonObject { ["name"] = type.Name, ["components"] = new JsonArray(new JsonObject { ["type"] = type.FullName }) });
             var go = (GameObject)Object.Instantiate(asset);
             go.name = type.Name;
-            return go.GetComponent(type);
+            go.SetActive(true);
+            return go.GetComponentInChildren(type);
         }
 
         internal static GameObject Build(JsonObject node)
         {
             var refs = new List<(object target, FieldInfo f, string path)>();
             var root = BuildNode(node, null, refs);
-            foreach (var (target, f, path) in refs)
+            foreach (var group in refs.GroupBy(r => (r.target, r.f)))
             {
-                var t = root.transform.Find(path);
-                if (t != null) f.SetValue(target, f.FieldType == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(f.FieldType));
+                var f = group.Key.f;
+                object Resolve(string path, Type type)
+                {
+                    var t = path == "" ? root.transform : root.transform.Find(path);
+                    if (t == null) throw new Exception("No object " + path + " in the view " + root.name);
+                    return type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
+                }
+                if (f.FieldType.IsArray || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                {
+                    var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                    var items = group.Select(r => r.path.Split(new[] { ':' }, 2)).OrderBy(p => int.Parse(p[0])).Select(p => Resolve(p[1], et)).ToArray();
+                    IList list = f.FieldType.IsArray ? Array.CreateInstance(et, items.Length) : (IList)Activator.CreateInstance(f.FieldType);
+                    for (int i = 0; i < items.Length; i++) { if (list is Array a) a.SetValue(items[i], i); else list.Add(items[i]); }
+                    f.SetValue(group.Key.target, list);
+                }
+                else f.SetValue(group.Key.target, Resolve(group.First().path, f.FieldType));
             }
             foreach (var g in root.transform.Walk(true).ToList())
                 foreach (var c in g.components.ToList()) AutoFill(c, 0, new HashSet<Type>());
             return root;
         }
 
+        /// <summary>A node is an object with its components and children, or "view": a copy of another view (a nested prefab).</summary>
         static GameObject BuildNode(JsonObject node, Transform parent, List<(object, FieldInfo, string)> refs)
         {
-            var go = new GameObject((string)node["name"] ?? "GameObject", true);
+            var go = node["view"] != null ? Cloner.CloneAsset(Resources.Load<GameObject>((string)node["view"])) : new GameObject("GameObject", true);
+            if (node["name"] != null || node["view"] == null) go.name = (string)node["name"] ?? "GameObject";
             if (parent != null) go.transform.SetParent(parent, false);
             if (node["active"] != null) go.activeSelfValue = (bool)node["active"];
             if (node["tag"] != null) go.tag = (string)node["tag"];
@@ -267,7 +289,8 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Unset serialized fields: components and game objects get a new child, art gets a blank placeholder, arrays and classes get empty values.</summary>
+        /// <summary>Unset serialized fields: components get a child made from the type's view, or a new child carrying the component;
+        /// game objects get a new child, art gets a blank placeholder, arrays and classes get empty values.</summary>
         static void AutoFill(Component c, int depth, HashSet<Type> chain)
         {
             if (c is Transform) return;
@@ -275,10 +298,20 @@ namespace UnityEngine
             foreach (var f in Serializer.SerializedFields(c.GetType()))
             {
                 if (f.GetValue(c) != null && !(f.GetValue(c) is Object o && o == null)) { Serializer.Defaults(f.GetValue(c), 0); continue; }
+                if (KeptNull.Contains((c, f))) continue;
                 var t = f.FieldType;
                 if ((typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject)) && depth < 8 && !chain.Contains(t))
                 {
                     if (t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) continue;
+                    var view = typeof(Component).IsAssignableFrom(t) ? ViewOf(t) : null;
+                    if (view != null)
+                    {
+                        var copy = Cloner.CloneAsset(view);
+                        copy.name = f.Name;
+                        copy.transform.SetParent(c.transform, false);
+                        f.SetValue(c, copy.GetComponentInChildren(t, true));
+                        continue;
+                    }
                     var child = new GameObject(f.Name, true);
                     child.transform.SetParent(c.transform, false);
                     if (t == typeof(GameObject)) { f.SetValue(c, child); continue; }
@@ -380,7 +413,14 @@ namespace UnityEngine
                     refs.Add((target, f, s.Substring(1)));
                     continue;
                 }
+                if (kv.Value is JsonArray ja && refs != null && ja.Count > 0 && ja.All(e => e is JsonValue ev && ev.TryGetValue<string>(out var es) && es.StartsWith("@")))
+                {
+                    // A list of objects of the view: filled once the view is built.
+                    for (int i = 0; i < ja.Count; i++) refs.Add((target, f, i + ":" + ((string)ja[i]).Substring(1)));
+                    continue;
+                }
                 f.SetValue(target, Convert(kv.Value, f.FieldType, refs));
+                if (kv.Value == null) Views.KeptNull.Add((target, f));
             }
             Defaults(target is Object ? null : target, 0);
             if (target is ScriptableObject)
@@ -515,6 +555,19 @@ namespace UnityEngine
                 if (g.activeInHierarchy)
                     foreach (var c in g.components.ToList()) Lifecycle.Wake(c);
             return map[original];
+        }
+
+        /// <summary>A copy of a view that stays a view (not in the scene), for building other views.</summary>
+        public static GameObject CloneAsset(GameObject src)
+        {
+            var map = new Dictionary<Object, Object>();
+            var root = CloneTree(src, map);
+            foreach (var pair in map.ToList())
+                if (pair.Key is Component sc && !(sc is Transform))
+                    foreach (var f in Serializer.AllFields(sc.GetType()))
+                        if (Serializer.IsSerialized(f) || f.DeclaringType.Assembly == typeof(Object).Assembly)
+                            f.SetValue(pair.Value, Copy(f.GetValue(sc), map));
+            return root;
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)

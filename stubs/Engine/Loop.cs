@@ -233,7 +233,12 @@ namespace UnityEngine
                 if (!go.destroyed && go.transform.parent == null && !go.dontDestroy) DestroyNow(go);
             ActiveScene = name;
             levelLoadTime = Time.time;
-            if (Scenes.TryGetValue(name, out var start)) { Debug.Log("Scene loaded: " + name); start(); }
+            if (Scenes.TryGetValue(name, out var start))
+            {
+                Debug.Log("Scene loaded: " + name);
+                try { start(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             else Debug.Log("Scene " + name + ": not built yet");
         }
 

@@ -137,7 +137,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type t) => transform.Walk(false).SelectMany(g => g.components).FirstOrDefault(c => t.IsInstanceOfType(c));
+        public Component GetComponentInChildren(Type t, bool includeInactive = false) => transform.Walk(includeInactive).SelectMany(g => g.components).FirstOrDefault(c => t.IsInstanceOfType(c));
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             transform.Walk(includeInactive).SelectMany(g => g.components).Where(c => !c.destroyed && c is T).Cast<T>().ToArray();

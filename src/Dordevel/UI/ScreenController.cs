@@ -14,7 +14,7 @@ namespace Dordevel.UI
 
     /// <summary>
     /// Shows one screen at a time and keeps the way back. Panels show beside the screens and popups over them.
-    /// A screen that is not in the scene is made from its view, Resources/Screens/&lt;type name&gt;.
+    /// A screen that is not in the scene is made from its view, Resources/Views/&lt;type name&gt;.
     /// </summary>
     public static class ScreenController
     {
@@ -32,7 +32,7 @@ namespace Dordevel.UI
             T found = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault();
             if (found == null)
             {
-                var view = Resources.Load<GameObject>("Screens/" + typeof(T).Name);
+                var view = Resources.Load<GameObject>("Views/" + typeof(T).Name);
                 if (view == null) throw new InvalidOperationException("No view for the screen " + typeof(T).Name);
                 found = UnityEngine.Object.Instantiate(view).GetComponent<T>();
             }
