@@ -37,6 +37,7 @@ namespace Dordevel.UI
                 found = UnityEngine.Object.Instantiate(view).GetComponent<T>();
             }
             screens[typeof(T)] = found;
+            found.gameObject.SetActive(true);
             found.Init();
             return found;
         }
@@ -46,9 +47,27 @@ namespace Dordevel.UI
             Show<T>(null);
         }
 
+        /// <summary>The screen that a scene opens with is its one active screen (not a panel or a popup): it becomes the current screen.</summary>
+        private static void EnsureCurrent()
+        {
+            if (current != null) return;
+            var open = UnityEngine.Object.FindObjectsOfType<AbstractScreen>().FirstOrDefault(x => !(x is AbstractPanel) && !(x is AbstractPopup));
+            if (open == null) return;
+            current = open;
+            if (!screens.ContainsKey(open.GetType()))
+            {
+                screens[open.GetType()] = open;
+                open.Init();
+            }
+            open.Show(null);
+            CurrentScreenChanged.Invoke(open);
+        }
+
         public static void Show<T>(object[] args) where T : AbstractScreen
         {
+            EnsureCurrent();
             T screen = Init<T>();
+            screen.gameObject.SetActive(true);
             if (screen is AbstractPanel)
             {
                 screen.Show(args);
@@ -79,6 +98,7 @@ namespace Dordevel.UI
 
         public static IScreen GetCurrentScreen()
         {
+            EnsureCurrent();
             return current;
         }
 
@@ -86,6 +106,7 @@ namespace Dordevel.UI
         public static void GoBack()
         {
             history.RemoveAll(x => x == null);
+            EnsureCurrent();
             if (popup != null)
             {
                 var closing = popup;
