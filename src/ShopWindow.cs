@@ -394,7 +394,7 @@ public class ShopWindow : AbstractScreen
         PopupWindow.Show(Localizator.s("donate_fail"), Localizator.s("donate_fail_message"), 1);
 
         ShopWindowPurchases tmpPurhase = ShopWindowPurchasesList.GetPurchases(packName);
-        if (!tmpPurhase.AdVideo)
+        if (tmpPurhase != null && !tmpPurhase.AdVideo)
         {
             Amplitude.Instance.logEvent("inapp_purchase", new Dictionary<string, object>()
             {
