@@ -36,10 +36,11 @@ public static class FuelController
         return Math.Max(0, RestoreSeconds - (int)TimeSpan.FromTicks(SynchronizedTime.Time.Ticks - last).TotalSeconds);
     }
 
+    /// <summary>Adds fuel up to a full tank.</summary>
     public static void AddFuel(int value)
     {
         Restore();
-        PlayerInfo.Add(PlayerInfo.Param.Fuel, value);
+        PlayerInfo.Add(PlayerInfo.Param.Fuel, Math.Max(0, Math.Min(value, MaxFuel - PlayerInfo.Get(PlayerInfo.Param.Fuel))));
         StaticData.Save();
     }
 }
