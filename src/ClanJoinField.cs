@@ -35,7 +35,7 @@ public class ClanJoinField : MonoBehaviour
     /// <summary>The button's tap: joins or leaves the clan on the server.</summary>
     public void Click()
     {
-        if (clan == null || !DataBasePing.IsOnline) return;
+        if (!DataBasePing.IsOnline || (!leave && clan == null)) return;
         var joined = clan;
         if (leave)
         {

@@ -13,8 +13,7 @@ namespace Dordevel.UI
         public virtual void Init()
         {
             animator = GetComponent<IElementAnimator>();
-            if (animator != null) animator.Init(false);
-            InstantHide();
+            if (animator != null) animator.Init();
         }
 
         void IScreen.Show()

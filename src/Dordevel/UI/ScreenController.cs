@@ -39,6 +39,7 @@ namespace Dordevel.UI
             screens[typeof(T)] = found;
             found.gameObject.SetActive(true);
             found.Init();
+            found.InstantHide();
             return found;
         }
 
@@ -58,6 +59,7 @@ namespace Dordevel.UI
             {
                 screens[open.GetType()] = open;
                 open.Init();
+                open.InstantHide();
             }
             open.Show(null);
             CurrentScreenChanged.Invoke(open);
