@@ -228,7 +228,7 @@ namespace UnityEngine
         public static T MakeRoot<T>() where T : Component => (T)MakeRoot(typeof(T));
         public static Component MakeRoot(Type type)
         {
-            var asset = ViewOf(type) ?? Build(new JsonObject { ["name"] = type.Name, ["components"] = new JsonArray(new JsonObject { ["type"] = type.FullName }) });
+            var asset = ViewOf(type) ?? Build(new JsonObject { ["name"] = type.Name, ["components"] = new JsonArray(new JsonObject { ["$type"] = type.FullName }) });
             var go = (GameObject)Object.Instantiate(asset);
             go.name = type.Name;
             go.SetActive(true);
@@ -278,7 +278,8 @@ namespace UnityEngine
             if (node["components"] is JsonArray comps)
                 foreach (JsonObject c in comps)
                 {
-                    var type = Serializer.FindType((string)c["type"]) ?? throw new Exception("Unknown component type " + c["type"]);
+                    var name = (string)(c["$type"] ?? c["type"]);
+                    var type = Serializer.FindType(name) ?? throw new Exception("Unknown component type " + name);
                     var comp = typeof(Transform).IsAssignableFrom(type) ? go.transform : (Component)Activator.CreateInstance(type, true);
                     if (!(comp is Transform)) { comp.gameObject = go; go.components.Add(comp); }
                     if (c["enabled"] != null && comp is Behaviour b) b.enabledValue = (bool)c["enabled"];
@@ -400,7 +401,7 @@ namespace UnityEngine
             var fields = AllFields(target.GetType()).ToList();
             foreach (var kv in node)
             {
-                if (kv.Key == "type" || kv.Key == "$type" || kv.Key == "enabled") continue;
+                if ((kv.Key == "type" && !node.ContainsKey("$type")) || kv.Key == "$type" || kv.Key == "enabled") continue;
                 var f = fields.FirstOrDefault(x => x.Name == kv.Key);
                 if (f == null)
                 {
