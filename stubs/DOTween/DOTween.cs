@@ -224,7 +224,7 @@ namespace DG.Tweening
         {
             var s = DOTween.Sequence();
             s.AppendInterval(delay);
-            s.onComplete = callback;
+            s.onStepComplete = callback;
             s.unscaled = ignoreTimeScale;
             return s;
         }

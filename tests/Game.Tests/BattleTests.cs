@@ -32,3 +32,153 @@ public class BattleTests
         Assert.True(top.TimeLeft < left);
     }
 }
+
+/// <summary>Playing the battle: driving, firing, kills, death, borders, pickups, bots, recovery, the camera and the end.</summary>
+public class BattlePlayTests
+{
+    static TankController Player => (TankController)WorldController.PlayerMachine;
+    static FightUI.FightUI Hud => WorldController.FightUi;
+
+    /// <summary>Keeps the bots still and harmless, so that a test sees only what it does.</summary>
+    static void CalmBots()
+    {
+        foreach (var bot in WorldController.TankDuelistList) bot.LockMind("Stay", true);
+    }
+
+    [Fact]
+    public void TheStickDrivesAndTurnsThePlayerTank()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        var start = Player.position;
+        var forward = Player.transform.forward;
+        Hud.MoveControl.Direction = new Vector2(0, 1);
+        Launch.Frames(60);
+        Assert.True(Vector3.Dot(Player.position - start, forward) > 1);
+        var heading = Player.transform.eulerAngles.y;
+        Hud.MoveControl.Direction = new Vector2(1, 0);
+        Launch.Frames(60);
+        Assert.True(Mathf.Abs(Mathf.DeltaAngle(heading, Player.transform.eulerAngles.y)) > 5);
+    }
+
+    [Fact]
+    public void TheGunsFireReloadAndTheirBulletsHurtTheEnemyUnderItsArmour()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        var enemy = WorldController.TankDuelistMapActiveList[0];
+        enemy.transform.position = Player.position + Player.transform.forward * 20;
+        var weapons = Player.GetComponent<WeaponController>();
+        foreach (var w in weapons.CurrentWeapons.Values) w.WeaponObject.RotatePoint.rotation = Quaternion.LookRotation(enemy.center - w.WeaponObject.FirePoint.position);
+        Launch.Frames(2);
+        Assert.Equal(enemy, AutoTargetController.GetTarget(Player.TargettingTransform, WorldController.PlayerTargets, 300, Player));
+
+        float health = enemy.health;
+        Assert.True(weapons.ShotSpecial());
+        Assert.True(weapons.ShotDelay(Weapon.WeaponPlace.SpecialGun) > 0);
+        Assert.False(weapons.ShotSpecial());
+        Launch.Frames(20);
+        Assert.True(enemy.health < health);
+        var damage = WeaponList.Items[Weapon.WeaponType.Maingun].BaseDamage * new TankParamsManager(Player.PlayerParams.TankID, StaticData.Technologies[Player.PlayerParams.TankID]).GetBonus(TankStat.StatType.Damage);
+        Assert.Equal(health - damage / enemy.MaxHealth, enemy.health, 3);
+
+        weapons.ShotMachinegun();
+        Assert.True(weapons.ShotDelay(Weapon.WeaponPlace.Machinegun) > 0);
+    }
+
+    [Fact]
+    public void AKillCountsRewardsAndTheBotRespawns()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        var enemy = WorldController.TankDuelistMapActiveList[0];
+        float money = PlayerInfo.Get(PlayerInfo.Param.Money);
+        float kills = PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.DeathMatchKill);
+        enemy.Hit(100000, enemy.center, Vector3.forward, Player, Weapon.WeaponType.Ram);
+        Assert.False(enemy.isActive);
+        Assert.Equal(1, DeathmatchStatistics.GetValue(Player, DeathmatchStatistics.StatParamType.Kill));
+        Assert.Equal(1, DeathmatchStatistics.GetValue(enemy, DeathmatchStatistics.StatParamType.Death));
+        Assert.Equal(kills + 1, PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.DeathMatchKill));
+        Assert.Equal(1, FightMedals.GetMedalsCounter()[FightMedals.MedalType.RamKill]);
+        Assert.True(PlayerInfo.Get(PlayerInfo.Param.Money) > money);
+        Assert.Equal(1, GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.DuelTanksDestroyed));
+
+        Launch.Frames(60 * 12);
+        Assert.True(enemy.isActive);
+        Assert.Equal(1f, enemy.health);
+    }
+
+    [Fact]
+    public void ThePlayersDeathIsCountedAndThePlayerComesBack()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        float deaths = PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.Death);
+        Player.Hit(1000000, Player.center, Vector3.forward, WorldController.TankDuelistMapActiveList[0]);
+        Assert.False(Player.isActive);
+        Assert.Equal(deaths + 1, PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.Death));
+        Assert.Equal(1, GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.Deaths));
+    }
+
+    [Fact]
+    public void LeavingTheZoneWarnsAndThenDestroysTheTank()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        var leave = Launch.Find<WorldBorder>();
+        Player.transform.position = leave.GetComponent<Collider>().bounds.center;
+        Launch.Frames(5);
+        Assert.True(Launch.Find<FightUI.WarningMessage>().gameObject.activeInHierarchy);
+        Launch.Frames(60 * 11);
+        Assert.False(Player.isActive);
+    }
+
+    [Fact]
+    public void DrivingOverAPickupCollectsIt()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        float money = PlayerInfo.Get(PlayerInfo.Param.Money);
+        CollectableItemsController.Show(CollectableItem.CollectableType.Money, Player.position + Vector3.up, 50);
+        Launch.Frames(10);
+        Assert.Equal(money + 50, PlayerInfo.Get(PlayerInfo.Param.Money));
+        Assert.Empty(CollectableItemsController.ActiveItems);
+    }
+
+    [Fact]
+    public void BotsMoveFireAndKillsAreCounted()
+    {
+        BattleTests.Battle();
+        var bots = WorldController.TankDuelistMapActiveList;
+        var start = bots.Select(b => b.position).ToList();
+        Launch.Frames(60 * 20);
+        Assert.Contains(bots, b => (b.position - start[bots.IndexOf(b)]).magnitude > 3);
+        Assert.True(bots.Append(WorldController.PlayerMachine).Sum(b => DeathmatchStatistics.GetValue(b, DeathmatchStatistics.StatParamType.Kill)) > 0);
+    }
+
+    [Fact]
+    public void AStuckTankIsOfferedARecoveryForACrystal()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        var recover = Hud.TankRecover;
+        Player.transform.position += Vector3.right * 5;
+        Player.GetComponent<Rigidbody>().isKinematic = true;
+        Hud.MoveControl.Direction = new Vector2(0, 1);
+        Launch.Frames(60 * 4);
+        Assert.True(recover.isActive);
+        float gold = PlayerInfo.Get(PlayerInfo.Param.PremiumMoney);
+        recover.Recover();
+        Assert.Equal(gold - 1, PlayerInfo.Get(PlayerInfo.Param.PremiumMoney));
+    }
+
+    [Fact]
+    public void TheEndOfTheMatchShowsTheResult()
+    {
+        BattleTests.Battle();
+        GameController.instance.GameOver();
+        Assert.False(GameController.isGame);
+        Launch.Frames(60);
+        Assert.True(Launch.Find<DeathmatchStatistics>().gameObject.activeSelf);
+    }
+}
