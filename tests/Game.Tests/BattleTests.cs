@@ -5,9 +5,14 @@ using UnityEngine;
 public class BattleTests
 {
     /// <summary>Starts a deathmatch from the hangar, as the Fight button and the mission card do, and runs until it plays.</summary>
-    public static WorldController Battle(int mission = 0, int step = 13)
+    public static WorldController Battle(int mission = 0, int step = 13, int tank = -1)
     {
         Launch.Hangar(step: step);
+        if (tank >= 0)
+        {
+            StaticData.BoughtTanks.Add(tank);
+            StaticData.PlayerParams.TankID = tank;
+        }
         Launch.Find<HungarBottomBar>().Fight();
         Launch.Find<MissionChooseWindow>().Choose(mission);
         Assert.True(EngineLoop.RunUntil(() => GameController.isGame && Launch.Find<WorldController>() != null, 30));
@@ -180,5 +185,79 @@ public class BattlePlayTests
         Assert.False(GameController.isGame);
         Launch.Frames(60);
         Assert.True(Launch.Find<DeathmatchStatistics>().gameObject.activeSelf);
+    }
+
+    static BulletBase[] Flying(BulletController.BulletsType type) => Resources.FindObjectsOfTypeAll<BulletBase>().Where(b => b.isActive && b.Type == type).ToArray();
+
+    [Fact]
+    public void EachSpecialWeaponWorksThroughItsOwnPath()
+    {
+        // Shotgun: nine pellets at once.
+        BattleTests.Battle(tank: 2);
+        CalmBots();
+        Player.GetComponent<WeaponController>().ShotMachinegun();
+        Assert.Equal(9, Flying(BulletController.BulletsType.ShotgunBullet).Length);
+
+        // Rocket: the blast hurts a tank beside the point of impact; the force field shows around the tank.
+        BattleTests.Battle(tank: 3);
+        CalmBots();
+        var enemy = WorldController.TankDuelistMapActiveList[0];
+        var weapons = Player.GetComponent<WeaponController>();
+        var gun = weapons.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject;
+        enemy.transform.position = gun.FirePoint.position + gun.FirePoint.forward * 30 + gun.FirePoint.right * 2;
+        float health = enemy.health;
+        weapons.ShotSpecial();
+        Launch.Frames(60);
+        Assert.True(enemy.health < health);
+        weapons.SpecialAction();
+        Assert.True(weapons.CurrentWeapons[Weapon.WeaponPlace.Action].ShootEffect.activeSelf);
+
+        // Autotarget rocket: it follows the target that the tank looks at.
+        BattleTests.Battle(tank: 4);
+        CalmBots();
+        enemy = WorldController.TankDuelistMapActiveList[0];
+        enemy.transform.position = Player.TargettingTransform.position + Player.TargettingTransform.forward * 40 - Vector3.up * 1.5f;
+        Player.GetComponent<WeaponController>().ShotSpecial();
+        Assert.Equal(enemy, Flying(BulletController.BulletsType.AutotargetRocket).Single().Target);
+
+        // EMS: powers off what is in range (here the player himself, from a bot's blast).
+        BattleTests.Battle(tank: 1);
+        CalmBots();
+        WeaponController.CheckPowerOff(Player.center, 10, 5, DestroybleObject.Faction.Enemy);
+        Assert.True(((MapActiveObject)Player).isPowerOff);
+
+        // Air strike: a mortar shell falls on the point ahead.
+        BattleTests.Battle(tank: 5);
+        CalmBots();
+        Player.GetComponent<WeaponController>().SpecialAction();
+        Assert.Single(Flying(BulletController.BulletsType.MortarBullet));
+
+        // Laser: one beam, aimed again at each shot.
+        BattleTests.Battle(tank: 6);
+        CalmBots();
+        weapons = Player.GetComponent<WeaponController>();
+        weapons.ShotMachinegun();
+        var beam = Flying(BulletController.BulletsType.Laser).Single();
+        Launch.Frames(10);
+        weapons.ShotMachinegun();
+        Assert.True(beam.isActive);
+        Assert.Single(Flying(BulletController.BulletsType.Laser));
+    }
+
+    [Fact]
+    public void TheCameraFollowsTheTankAndTheBinocularsZoom()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        Hud.MoveControl.Direction = new Vector2(0, 1);
+        Launch.Frames(120);
+        var camera = StaticController.Camera.transform;
+        Assert.True((camera.position - Player.position).magnitude < 15);
+        float fov = StaticController.Camera.fieldOfView;
+        Hud.CameraControll.ZoomAction();
+        Launch.Frames(90);
+        Assert.True(Hud.CameraControll.CameraZoom > 1);
+        Assert.True(StaticController.Camera.fieldOfView < fov);
+        Assert.True(Player.GetComponent<WeaponController>().SniperState);
     }
 }
