@@ -167,6 +167,7 @@ public class GameController : MonoBehaviour
         MapActiveObject target = destroyedObject as MapActiveObject;
         if (target != null)
         {
+            FightUI.BattleLog.Show(sender, target: destroyedObject);
             DeathmatchStatistics.AddValue(target, DeathmatchStatistics.StatParamType.Death, 1);
             if (target == WorldController.PlayerMachine)
             {

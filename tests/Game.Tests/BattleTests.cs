@@ -107,6 +107,8 @@ public class BattlePlayTests
         Assert.Equal(1, FightMedals.GetMedalsCounter()[FightMedals.MedalType.RamKill]);
         Assert.True(PlayerInfo.Get(PlayerInfo.Param.Money) > money);
         Assert.Equal(1, GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.DuelTanksDestroyed));
+        var log = Launch.Find<FightUI.BattleLog>().GetComponentsInChildren<BattleLogField>();
+        Assert.Contains(log, f => Launch.Text(f, "LeftText") == Player.Name && Launch.Field<TextFieldSize>(f, "RightText").text == enemy.Name);
 
         Launch.Frames(60 * 12);
         Assert.True(enemy.isActive);
@@ -136,6 +138,18 @@ public class BattlePlayTests
         Assert.True(Launch.Find<FightUI.WarningMessage>().gameObject.activeInHierarchy);
         Launch.Frames(60 * 11);
         Assert.False(Player.isActive);
+    }
+
+    [Fact]
+    public void AReturnBorderSteersTheTankBack()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        var border = Resources.FindObjectsOfTypeAll<WorldBorder>().First(b => b.Type == WorldBorder.BorderType.Return);
+        Player.transform.position = border.GetComponent<Collider>().bounds.center - Vector3.up * 4;
+        float distance = (Player.position - border.ReturnPoint).magnitude;
+        Launch.Frames(360);
+        Assert.True((Player.position - border.ReturnPoint).magnitude < distance - 1);
     }
 
     [Fact]
