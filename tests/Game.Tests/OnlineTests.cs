@@ -201,7 +201,7 @@ public class BotsAndWeekLeagueTests
         var names = new[] { "Bot" + Guid.NewGuid().ToString("N")[..6], "Bot" + Guid.NewGuid().ToString("N")[..6] };
         foreach (var n in names) Server.PutPlayer(n, 200);
         Server.PutPlayer("TooStrong", 5000000);
-        Launch.Hangar();
+        Launch.Hangar(name: "Me" + Guid.NewGuid().ToString("N")[..6]);
         Launch.Find<HungarController>().StartMission();
         Assert.True(EngineLoop.RunUntil(() => DataBaseManager.BotsParams.Count > 0, 10));
         Assert.All(DataBaseManager.BotsParams, b => Assert.True(b.Experience <= Constants.AllExpToLevel(2)));
