@@ -1,0 +1,59 @@
+using UnityEngine;
+
+/// <summary>The end of a battle: the result window, its money rule and the way back to the hangar.</summary>
+public class ResultTests
+{
+    static MapActiveObject Player => WorldController.PlayerMachine;
+
+    /// <summary>Ends the match with the player at the given score and goes on from the scoreboard, as its Next button does.</summary>
+    static GameWonWindow End(float score, int mission = 0, int step = 13)
+    {
+        BattleTests.Battle(mission);
+        Dordevel.SavePrefs.SetInt("HungarTutorial", step, false);
+        foreach (var bot in WorldController.TankDuelistList) bot.LockMind("Stay", true);
+        if (score < 0) DeathmatchStatistics.AddValue(WorldController.TankDuelistMapActiveList[0], DeathmatchStatistics.StatParamType.Score, -score);
+        else DeathmatchStatistics.AddValue(Player, DeathmatchStatistics.StatParamType.Score, score);
+        GameController.instance.GameOver();
+        Launch.Frames(400);
+        Launch.Find<DeathmatchStatistics>().Solbetia();
+        Launch.Frames(120);
+        var window = Launch.Find<GameWonWindow>();
+        Assert.True(window.gameObject.activeSelf);
+        return window;
+    }
+
+    [Fact]
+    public void AWonDeathmatchPaysItsMoneyAndGoesBackToTheHangarThroughTheWeekLeague()
+    {
+        float money = PlayerInfo.Get(PlayerInfo.Param.Money);
+        var window = End(500);
+        float paid = PlayerInfo.Get(PlayerInfo.Param.Money) - money;
+        Assert.True(Launch.Field<GameObject>(window, "WonTitle").activeSelf);
+        // 100 for the win, score × 0.1, and the mission's bonus of score × 1 × 0.1.
+        Assert.Equal(100 + 50 + 50, paid);
+        Assert.Equal("1", Launch.Text(window, "TokenCount"));
+        window.NoBonus();
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveScene == "Hungar", 30));
+    }
+
+    [Fact]
+    public void ALostDeathmatchPaysThirtyAndTheVideoDoublesIt()
+    {
+        var window = End(-500, mission: 1);
+        Assert.True(Launch.Field<GameObject>(window, "LoseTitle").activeSelf);
+        float score = DeathmatchStatistics.GetValue(Player, DeathmatchStatistics.StatParamType.Score);
+        // The mission's bonus is added to the score before the window reads it.
+        Assert.Equal(30 + score * 0.1f, GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain), 1);
+        float money = PlayerInfo.Get(PlayerInfo.Param.Money);
+        window.WithBonus();
+        Launch.Frames(60);
+        Assert.Equal(money + GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain), PlayerInfo.Get(PlayerInfo.Param.Money), 1);
+    }
+
+    [Fact]
+    public void ATutorialBattleMovesTheHangarTutorialOn()
+    {
+        End(500, step: 9);
+        Assert.Equal(10, HungarTutorial.GetStep());
+    }
+}
