@@ -57,3 +57,44 @@ public class ResultTests
         Assert.Equal(10, HungarTutorial.GetStep());
     }
 }
+
+/// <summary>The pause window, from the HUD's pause button.</summary>
+public class PauseTests
+{
+    static PauseWindow Pause()
+    {
+        BattleTests.Battle();
+        WorldController.FightUi.PauseShow();
+        Launch.Frames(30);
+        Assert.True(PauseWindow.IsActive);
+        return Launch.Find<PauseWindow>();
+    }
+
+    [Fact]
+    public void ThePauseWindowResumesRestartsAndShowsTheQualitySettings()
+    {
+        var pause = Pause();
+        pause.Play();
+        Launch.Frames(30);
+        Assert.False(PauseWindow.IsActive);
+
+        WorldController.FightUi.PauseShow();
+        pause.ShowQuality();
+        var quality = Launch.Find<QualityWindow>();
+        Assert.True(quality.gameObject.activeSelf);
+        quality.Back();
+        Assert.True(pause.gameObject.activeSelf);
+
+        GameController.GameStatsCounter.Add(GameStatsCounter.StatType.MoneyGain, 10);
+        pause.Retry();
+        Assert.True(EngineLoop.RunUntil(() => GameController.isGame && Time.timeScale > 0, 30, 0));
+        Assert.Equal(0, GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain));
+    }
+
+    [Fact]
+    public void QuittingFromThePauseGoesBackToTheHangar()
+    {
+        Pause().Home();
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveScene == "Hungar", 30));
+    }
+}
