@@ -6,7 +6,7 @@ public class TutorialController : MonoBehaviour
 {
     protected int _step;
 
-    public bool Active { get; set; }
+    public bool Active;
 
     public string TutorialName
     {
