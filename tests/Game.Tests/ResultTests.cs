@@ -98,3 +98,28 @@ public class PauseTests
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveScene == "Hungar", 30));
     }
 }
+
+/// <summary>The battle HUD's warnings and the top panel's countdown.</summary>
+public class HudTests
+{
+    [Fact]
+    public void TheHudWarnsOfHitsAndCountsTheLastTenSecondsDown()
+    {
+        BattleTests.Battle();
+        foreach (var bot in WorldController.TankDuelistList) bot.LockMind("Stay", true);
+        var player = WorldController.PlayerMachine;
+        player.Hit(1, player.position, -StaticController.Camera.transform.forward, WorldController.TankDuelistMapActiveList[0], Weapon.WeaponType.Maingun);
+        Launch.Frames(6);
+        Assert.True(Launch.Field<UnityEngine.UI.Image>(Launch.Find<FightUI.HitWarning>(), "top").color.a > 0.5f);
+
+        var top = WorldController.FightUi.TopPanel;
+        bool ended = false;
+        top.StartTimer(12, () => ended = true);
+        Launch.Frames(60 * 4);
+        var countdown = Launch.Field<UnityEngine.UI.Text>(top, "endText");
+        Assert.True(countdown.gameObject.activeSelf);
+        Assert.Equal("8", countdown.text);
+        Assert.False(top.TimerMinutes.gameObject.activeSelf);
+        Assert.True(EngineLoop.RunUntil(() => ended, 20, 0));
+    }
+}
