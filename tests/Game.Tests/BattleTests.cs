@@ -125,6 +125,11 @@ public class BattlePlayTests
         Assert.False(Player.isActive);
         Assert.Equal(deaths + 1, PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.Death));
         Assert.Equal(1, GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.Deaths));
+        // The restore window comes after two seconds; a new player comes back there for free.
+        var statistics = Launch.Find<DeathmatchStatistics>();
+        Assert.True(EngineLoop.RunUntil(() => statistics.gameObject.activeInHierarchy, 10, 0));
+        statistics.Restore();
+        Assert.True(Player.isActive);
     }
 
     [Fact]
