@@ -63,6 +63,8 @@ public class OnlineTests
     {
         var player = Launch.NewPlayerId();
         Server.PutPlayer("Tester", 500, id: player);
+        // Earlier runs' players of that week are left out, so that this one is first in its group.
+        Server.Query("delete from week_league where week = currentWeek() - interval '7 days' and player like 'wtest%'");
         Server.Query($"insert into week_league values ('{player}', currentWeek() - interval '7 days', 1, 0, 0, 0, false)");
         float money = 0;
         Launch.Hangar(playerId: player);
