@@ -25,9 +25,8 @@ public class ResultTests
     [Fact]
     public void AWonDeathmatchPaysItsMoneyAndGoesBackToTheHangarThroughTheWeekLeague()
     {
-        float money = PlayerInfo.Get(PlayerInfo.Param.Money);
         var window = End(500);
-        float paid = PlayerInfo.Get(PlayerInfo.Param.Money) - money;
+        float paid = GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain);
         Assert.True(Launch.Field<GameObject>(window, "WonTitle").activeSelf);
         // 100 for the win, score × 0.1, and the mission's bonus of score × 1 × 0.1.
         Assert.Equal(100 + 50 + 50, paid);
