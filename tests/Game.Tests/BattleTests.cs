@@ -45,7 +45,7 @@ public class BattlePlayTests
     static FightUI.FightUI Hud => WorldController.FightUi;
 
     /// <summary>Keeps the bots still and harmless, so that a test sees only what it does.</summary>
-    static void CalmBots()
+    public static void CalmBots()
     {
         foreach (var bot in WorldController.TankDuelistList) bot.LockMind("Stay", true);
     }

@@ -10,7 +10,7 @@ public class ResultTests
     {
         BattleTests.Battle(mission);
         Dordevel.SavePrefs.SetInt("HungarTutorial", step, false);
-        foreach (var bot in WorldController.TankDuelistList) bot.LockMind("Stay", true);
+        BattlePlayTests.CalmBots();
         if (score < 0) DeathmatchStatistics.AddValue(WorldController.TankDuelistMapActiveList[0], DeathmatchStatistics.StatParamType.Score, -score);
         else DeathmatchStatistics.AddValue(Player, DeathmatchStatistics.StatParamType.Score, score);
         GameController.instance.GameOver();
@@ -105,7 +105,7 @@ public class HudTests
     public void TheHudWarnsOfHitsAndCountsTheLastTenSecondsDown()
     {
         BattleTests.Battle();
-        foreach (var bot in WorldController.TankDuelistList) bot.LockMind("Stay", true);
+        BattlePlayTests.CalmBots();
         var player = WorldController.PlayerMachine;
         player.Hit(1, player.position, -StaticController.Camera.transform.forward, WorldController.TankDuelistMapActiveList[0], Weapon.WeaponType.Maingun);
         Launch.Frames(6);
