@@ -224,7 +224,8 @@ namespace UnityEngine
             {
                 if ((mask & (1 << c.gameObject.layer)) == 0) continue;
                 if (c.isTrigger && (q == QueryTriggerInteraction.Ignore || (q == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers))) continue;
-                if (c.Cast(ray, radius, out var d) && d <= max && d < best)
+                // As in the engine, a cast does not see a collider that it starts inside.
+                if (c.Cast(ray, radius, out var d) && d > 0 && d <= max && d < best)
                 {
                     best = d;
                     var p = ray.GetPoint(d);

@@ -6,9 +6,10 @@ public class ResultTests
     static MapActiveObject Player => WorldController.PlayerMachine;
 
     /// <summary>Ends the match with the player at the given score and goes on from the scoreboard, as its Next button does.</summary>
-    static GameWonWindow End(float score, int mission = 0, int step = 13)
+    static GameWonWindow End(float score, int mission = 0, int step = 13, bool premium = false)
     {
         BattleTests.Battle(mission);
+        if (premium) StaticData.SetPremium(3600);
         Dordevel.SavePrefs.SetInt("HungarTutorial", step, false);
         BattlePlayTests.CalmBots();
         if (score < 0) DeathmatchStatistics.AddValue(WorldController.TankDuelistMapActiveList[0], DeathmatchStatistics.StatParamType.Score, -score);
@@ -47,6 +48,18 @@ public class ResultTests
         window.WithBonus();
         Launch.Frames(60);
         Assert.Equal(money + GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain), PlayerInfo.Get(PlayerInfo.Param.Money), 1);
+    }
+
+    [Fact]
+    public void APremiumPlayerIsOfferedTheDoubleRewardWithoutAVideo()
+    {
+        var window = End(500, premium: true);
+        Assert.True(window.PremiumReward.gameObject.activeSelf);
+        Assert.False(window.LeftReward.gameObject.activeSelf);
+        float money = PlayerInfo.Get(PlayerInfo.Param.Money);
+        window.GetPremium();
+        Assert.Equal(money + GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain), PlayerInfo.Get(PlayerInfo.Param.Money), 1);
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveScene == "Hungar", 30));
     }
 
     [Fact]
@@ -98,9 +111,52 @@ public class PauseTests
     }
 }
 
-/// <summary>The battle HUD's warnings and the top panel's countdown.</summary>
+/// <summary>The battle HUD: what it shows of the enemies, its messages and warnings, and the top panel's countdown.</summary>
 public class HudTests
 {
+    [Fact]
+    public void AnEnemyInSightGetsAMarkerAHealthBarAndDamageNumbersAndItsKillAFightMessage()
+    {
+        BattleTests.Battle();
+        BattlePlayTests.CalmBots();
+        var player = WorldController.PlayerMachine;
+        var sight = WorldController.FightUi.CameraControll.CameraTransform;
+        var enemy = WorldController.TankDuelistMapActiveList[0];
+        enemy.transform.position = player.position + Vector3.Scale(sight.forward, new Vector3(1, 0, 1)).normalized * 40;
+        Launch.Frames(5);
+        Assert.Contains(Resources.FindObjectsOfTypeAll<FightUI.AutotargetSupportElement>(), e => e.Active && Launch.Field<MapActiveObject>(e, "_target") == enemy);
+        var bar = Resources.FindObjectsOfTypeAll<FightUI.EnemyHealthBar>().Single(b => b.Active && b.NameText.text == enemy.Name);
+        enemy.Hit(enemy.MaxHealth / 4, enemy.center, Vector3.forward, player, Weapon.WeaponType.Maingun);
+        Launch.Frames(2);
+        Assert.Equal(enemy.health, bar.Bar.fillAmount, 3);
+        // The damage number, as a ram shows it.
+        TargetDamage.Show("25", enemy.center);
+        Assert.Contains(Resources.FindObjectsOfTypeAll<TargetDamageElement>(), e => e.gameObject.activeSelf && e.GetComponent<UnityEngine.UI.Text>().text == "25");
+
+        enemy.Hit(100000, enemy.center, Vector3.forward, player, Weapon.WeaponType.Ram);
+        var message = Launch.Find<FightUI.FightMessages>().TextField;
+        Assert.True(message.gameObject.activeInHierarchy);
+        Assert.StartsWith(Localizator.s("RamKill") + " +", message.text);
+        Launch.Frames(30);
+        Assert.False(bar.Active);
+    }
+
+    [Fact]
+    public void TheTutorialBattleHoldsTheGameUnderItsMissionMessage()
+    {
+        Launch.Hangar(step: 9);
+        Launch.Find<HungarBottomBar>().Fight();
+        Launch.Find<MissionChooseWindow>().Choose(0);
+        Assert.True(EngineLoop.RunUntil(() => Launch.Find<FightUI.MissionMessage>()?.gameObject.activeInHierarchy == true, 30));
+        var message = Launch.Field<TutorialMessage>(Launch.Find<FightUI.MissionMessage>(), "tutorialMessage");
+        Assert.True(EngineLoop.RunUntil(() => message.Message.text == Localizator.s("PilygonTutorial_message11"), 10, 0));
+        Launch.Frames(30);
+        Assert.Equal(0, Time.timeScale);
+        message.Hide();
+        Launch.Frames(30);
+        Assert.Equal(1, Time.timeScale);
+    }
+
     [Fact]
     public void TheHudWarnsOfHitsAndCountsTheLastTenSecondsDown()
     {
