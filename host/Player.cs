@@ -1,7 +1,9 @@
 // The short example that does the engine player's part: it registers the scene starts and runs the
 // player loop in real time, starting with the boot scene "Load". Lines on its standard input do what a
 // player's taps do:
-//   call <Type>.<Method> [args]   calls the method on the active object of that type (a button's handler)
+//   call [<Name>:]<Type>.<Method> [args]   calls the method on the active object of that type (a button's handler),
+//                                 or on the one of that name; a pointer event's data is filled in
+//   stick <x> <y>                 holds the move stick at that direction (x turns, y drives; 0 0 lets go)
 //   texts [<Type>]                prints the texts that the active objects (of that type) show
 //   quit                          quits the game
 using System;
@@ -11,6 +13,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Player
@@ -63,15 +66,23 @@ public static class Player
             switch (parts[0])
             {
                 case "call":
-                    int dot = parts[1].LastIndexOf('.');
-                    var type = Serializer.FindType(parts[1].Substring(0, dot));
+                    int dot = parts[1].LastIndexOf('.'), colon = parts[1].IndexOf(':');
+                    string name = colon < 0 ? null : parts[1].Substring(0, colon);
+                    var type = Serializer.FindType(parts[1].Substring(colon + 1, dot - colon - 1));
                     var args = parts.Skip(2).ToArray();
                     var method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-                        .First(m => m.Name == parts[1].Substring(dot + 1) && m.GetParameters().Length == args.Length);
-                    object target = method.IsStatic ? null : Resources.FindObjectsOfTypeAll(type).OrderByDescending(o => ((Component)o).gameObject.activeInHierarchy).First();
-                    var values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+                        .First(m => m.Name == parts[1].Substring(dot + 1) && m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length);
+                    object target = method.IsStatic ? null : Resources.FindObjectsOfTypeAll(type).Cast<Component>().Where(o => name == null || o.gameObject.name == name).OrderByDescending(o => o.gameObject.activeInHierarchy).First();
+                    int next = 0;
+                    var values = method.GetParameters().Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData(EventSystem.current)
+                        : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[next++]) : Convert.ChangeType(args[next++], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
                     Debug.Log("> " + line);
                     method.Invoke(target, values);
+                    break;
+                case "stick":
+                    var stick = Resources.FindObjectsOfTypeAll<PersMove>().First(m => m.gameObject.activeInHierarchy);
+                    stick.Direction = new Vector2(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
+                    Debug.Log("> " + line);
                     break;
                 case "texts":
                     var owners = parts.Length > 1 ? Resources.FindObjectsOfTypeAll(Serializer.FindType(parts[1])).Cast<Component>() : Resources.FindObjectsOfTypeAll(typeof(Transform)).Cast<Component>().Where(t => t.transform.parent == null);

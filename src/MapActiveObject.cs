@@ -54,6 +54,7 @@ public class MapActiveObject : DestroybleObject
     public override void Init()
     {
         base.Init();
+        gameObject.SetActive(true);
         _health = maxHealth;
         powerOffUntil = 0;
     }

@@ -280,8 +280,10 @@ namespace UnityEngine
                 {
                     var name = (string)(c["$type"] ?? c["type"]);
                     var type = Serializer.FindType(name) ?? throw new Exception("Unknown component type " + name);
-                    var comp = typeof(Transform).IsAssignableFrom(type) ? go.transform : (Component)Activator.CreateInstance(type, true);
-                    if (!(comp is Transform)) { comp.gameObject = go; go.components.Add(comp); }
+                    // On a nested view, a component of a type that the view has sets fields of that one (a prefab override).
+                    var own = node["view"] != null ? go.components.FirstOrDefault(x => x.GetType() == type) : null;
+                    var comp = typeof(Transform).IsAssignableFrom(type) ? go.transform : own ?? (Component)Activator.CreateInstance(type, true);
+                    if (!(comp is Transform) && own == null) { comp.gameObject = go; go.components.Add(comp); }
                     if (c["enabled"] != null && comp is Behaviour b) b.enabledValue = (bool)c["enabled"];
                     Serializer.Fill(comp, c, refs);
                 }

@@ -11,17 +11,20 @@ public class PolygonTutorialTests
         var tutorial = PolygonTutorial.instantiate;
         var player = WorldController.PlayerMachine;
 
-        // The control message, then the three waypoints.
+        // The control message, then the three waypoints: the stick drives the player's tank to the first.
         Launch.Field<TutorialMessage>(tutorial, "BaseControlMessage").Hide();
-        Launch.Frames(60);
-        foreach (var point in new[] { tutorial.FirstWaypoint, tutorial.SecondWaypoint, tutorial.ThirdWaypoint })
+        WorldController.FightUi.MoveControl.Direction = new Vector2(0, 1);
+        Assert.True(EngineLoop.RunUntil(() => tutorial.Step == 2, 20, 0));
+        WorldController.FightUi.MoveControl.Direction = Vector2.zero;
+        foreach (var point in new[] { tutorial.SecondWaypoint, tutorial.ThirdWaypoint })
         {
             player.transform.position = point.transform.position;
             Launch.Frames(10);
         }
         Assert.True(EngineLoop.RunUntil(() => tutorial.Step == 5, 10, 0));
 
-        // The two static tanks.
+        // The two static tanks, which come out for this step.
+        Assert.All(new[] { tutorial.TargetDuelist0, tutorial.TargetDuelist1 }, t => Assert.True(t.gameObject.activeInHierarchy));
         foreach (var target in new[] { tutorial.TargetDuelist0, tutorial.TargetDuelist1 })
             target.MapActiveObject.Hit(10000, target.transform.position, Vector3.forward, player, Weapon.WeaponType.Machingun);
         Assert.True(EngineLoop.RunUntil(() => tutorial.Step == 6, 10, 0));
