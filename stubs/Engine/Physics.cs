@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: plain physics, not a physics engine. A Rigidbody moves by its velocity and AddForce changes the velocity and braked wheels slow it;
+// Stand-in for the Unity engine: plain physics, not a physics engine. A Rigidbody moves by its velocity and AddForce changes the velocity; a body on wheels stays on the ground and its braked wheels slow it;
 // casts test the active colliders' bounds; overlaps raise the trigger and collision messages. There is no collision response.
 using System;
 using System.Collections.Generic;
@@ -133,7 +133,7 @@ namespace UnityEngine
     [Serializable]
     public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
 
-    /// <summary>Holds its values and counts as grounded; its brake torque slows its body.</summary>
+    /// <summary>Holds its values and counts as grounded: it holds its body on the ground, and its brake torque slows it.</summary>
     public class WheelCollider : Collider
     {
         public float radius = 0.5f, suspensionDistance = 0.3f, mass = 20, wheelDampingRate = 0.25f, forceAppPointDistance;
@@ -261,8 +261,10 @@ namespace UnityEngine
             {
                 if (rb.isKinematic || dt <= 0) continue;
                 if (rb.drag > 0) rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
-                float brake = rb.GetComponentsInChildren<WheelCollider>().Sum(w => w.brakeTorque / w.radius) / rb.mass * dt;
+                var wheels = rb.GetComponentsInChildren<WheelCollider>();
+                float brake = wheels.Sum(w => w.brakeTorque / w.radius) / rb.mass * dt;
                 var flat = new Vector3(rb.velocity.x, 0, rb.velocity.z);
+                if (wheels.Length > 0) rb.velocity = flat;
                 if (brake > 0 && flat.sqrMagnitude > 0) rb.velocity -= flat * Mathf.Min(1, brake / flat.magnitude);
                 rb.transform.position += rb.velocity * dt;
                 if (rb.angularVelocity.sqrMagnitude > 0) rb.transform.rotation = Quaternion.Euler(rb.angularVelocity * Mathf.Rad2Deg * dt) * rb.transform.rotation;
