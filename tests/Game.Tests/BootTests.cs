@@ -79,8 +79,11 @@ public class BootTests
     {
         Launch.Fresh(Launch.NewPlayerId());
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
+        bool? pinged = null;
+        DataBasePing.OnCheck.AddListener(online => pinged = online);
         EngineLoop.LoadScene("Load");
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveScene != "Load", 60));
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.ActiveScene != "Load" && pinged != null, 60));
+        Assert.False(pinged);
         Assert.False(DataBasePing.IsOnline);
     }
 }
