@@ -71,7 +71,8 @@ public static class Player
                     var type = Serializer.FindType(parts[1].Substring(colon + 1, dot - colon - 1));
                     var args = parts.Skip(2).ToArray();
                     var method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-                        .First(m => m.Name == parts[1].Substring(dot + 1) && m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length);
+                        .First(m => m.Name == parts[1].Substring(dot + 1) && m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length
+                            && m.GetParameters().All(p => p.ParameterType == typeof(PointerEventData) || p.ParameterType.IsEnum || typeof(IConvertible).IsAssignableFrom(p.ParameterType)));
                     object target = method.IsStatic ? null : Resources.FindObjectsOfTypeAll(type).Cast<Component>().Where(o => name == null || o.gameObject.name == name).OrderByDescending(o => o.gameObject.activeInHierarchy).First();
                     int next = 0;
                     var values = method.GetParameters().Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData(EventSystem.current)

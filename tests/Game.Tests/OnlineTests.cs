@@ -13,7 +13,8 @@ public class OnlineTests
     {
         var league = 3;
         string a = "A" + Guid.NewGuid().ToString("N")[..6], b = "B" + Guid.NewGuid().ToString("N")[..6], me = "T" + Guid.NewGuid().ToString("N")[..6];
-        var rivals = new[] { Server.PutPlayer(a, 1000), Server.PutPlayer(b, 1000) };
+        // Three more rivals, so that even a new database's group reaches the places of the way down.
+        var rivals = new[] { a, b, "C1", "C2", "C3" }.Select(n => Server.PutPlayer(n, 1000)).ToArray();
         var player = Launch.NewPlayerId();
         Server.PutPlayer(me, 0, id: player);
         foreach (var id in rivals.Append(player)) Server.Query($"update users set league = {league} where id = '{id}'; select * from getWeekLeagueExp('{id}')");
@@ -24,11 +25,15 @@ public class OnlineTests
         StaticData.PlayerParams.League = league;
         Launch.Find<HungarBottomBar>().League();
         var window = Launch.Find<LeaderboardWindow>();
-        Assert.True(EngineLoop.RunUntil(() => window.PlayersRows.Count(r => r.gameObject.activeSelf) >= 3, 10));
+        Assert.True(EngineLoop.RunUntil(() => window.PlayersRows.Count(r => r.gameObject.activeSelf) >= 6, 10));
         var names = RowNames(window).ToList();
         Assert.True(names.IndexOf(a) < names.IndexOf(b));
         Assert.True(names.IndexOf(b) < names.IndexOf(me));
         Assert.True(window.RewardsRows.Count(r => r.gameObject.activeSelf) >= 2);
+        // The last reward row (the way down) stands above the place after max(group - 5, 5).
+        int group = LeaderboardWindow.GetWeekLeague().Count, lastReward = window.RewardsRows.Where(r => r.gameObject.activeSelf).Max(r => r.transform.GetSiblingIndex());
+        var below = window.PlayersRows.Single(r => r.gameObject.activeSelf && r.transform.GetSiblingIndex() == lastReward + 1);
+        Assert.Equal((Math.Max(group - 5, 5) + 1).ToString(), Launch.Text(below, "place"));
         var timer = window.LeaderboardLeagueTop.GetComponentInChildren<LeaderboardTimer>();
         Assert.Matches(@"^\d\dh$", Launch.Text(timer, "hour"));
     }
