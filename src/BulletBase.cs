@@ -19,6 +19,7 @@ public class BulletBase : MonoBehaviour
     private Vector3 end;
     private float damage, explosionRange, explosionForce, speed;
     private DestroybleObject.Faction faction;
+    private bool hitCounted;
 
     public bool isActive { get; private set; }
 
@@ -33,7 +34,9 @@ public class BulletBase : MonoBehaviour
         this.speed = speed;
         if (to != from) transform.rotation = Quaternion.LookRotation(to - from);
         isActive = true;
+        hitCounted = false;
         gameObject.SetActive(true);
+        if (Sender != null && Sender == WorldController.PlayerMachine) GameController.GameStatsCounter.Add(GameStatsCounter.StatType.ShootCount, 1);
     }
 
     public void Hide()
@@ -55,7 +58,9 @@ public class BulletBase : MonoBehaviour
         RaycastHit hit;
         if (FirstHit(position, next - position, (next - position).magnitude, out hit))
         {
-            Stop(hit.point, hit.collider, way.normalized);
+            // The only trigger that stops a bullet is a force field.
+            if (hit.collider.isTrigger) Hide();
+            else Stop(hit.point, hit.collider, way.normalized);
             return;
         }
         transform.position = next;
@@ -68,7 +73,8 @@ public class BulletBase : MonoBehaviour
         if (distance <= 0) return false;
         foreach (var h in Physics.RaycastAll(from, direction, distance, HitMask))
         {
-            if (h.collider.isTrigger) continue;
+            var field = h.collider.GetComponent<ForceField>();
+            if (h.collider.isTrigger && (field == null || !field.Stops(this))) continue;
             var owner = h.collider.GetComponentInParent<MapActiveObject>();
             if (owner != null && owner == Sender) continue;
             hit = h;
@@ -79,11 +85,17 @@ public class BulletBase : MonoBehaviour
 
     private void Stop(Vector3 point, Collider collider, Vector3 direction)
     {
-        if (collider != null && explosionRange <= 0)
+        var target = collider != null ? collider.GetComponentInParent<DestroybleObject>() : null;
+        if (target != null && target.isActive && target.IsHurtBy(faction))
         {
-            var target = collider.GetComponentInParent<DestroybleObject>();
-            if (target != null && target.isActive && target.IsHurtBy(faction))
-                target.Hit(damage, point, direction, Sender, WeaponType, SniperShot);
+            // The player's hits and sniper damage count for the battle's accuracy; a laser's beam counts once a shot.
+            if (!hitCounted && Sender != null && Sender == WorldController.PlayerMachine)
+            {
+                hitCounted = true;
+                GameController.GameStatsCounter.Add(GameStatsCounter.StatType.HitCount, 1);
+                if (SniperShot) GameController.GameStatsCounter.Add(GameStatsCounter.StatType.SniperDamage, damage);
+            }
+            if (explosionRange <= 0) target.Hit(damage, point, direction, Sender, WeaponType, SniperShot);
         }
         if (collider != null || explosionRange > 0)
             ExplosionController.Show(HitExplosion, point, explosionRange > 0 ? damage : 0, faction, explosionRange, explosionForce, Sender, WeaponType);

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The bullet pools: each child of the controller holds the bullets of one type. Launch takes the next free bullet of the type.</summary>
+/// <summary>The bullet pools: each child of the controller holds the bullets of one type, 16 of them (an airstrike's 4 x 4 shells).
+/// Launch takes the next free bullet of the type.</summary>
 public class BulletController : MonoBehaviour
 {
-    public enum BulletsType { Bullet, BigBullet, ShotgunBullet, Rocket, AutotargetRocket, Bomb, Laser, Railgun, MortarBullet, GravitationBullet, GaussBullet }
+    public enum BulletsType { Bullet, BigBullet, ShotgunBullet, Rocket, AutotargetRocket, Bomb, Laser, Railgun, MortarBullet, GravitationBullet, GaussBullet, AirstrikeBullet }
 
     private static BulletController instance;
     private Dictionary<BulletsType, ListIteratorBehaivor<BulletBase>> pools;
@@ -18,7 +19,7 @@ public class BulletController : MonoBehaviour
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform pool = transform.GetChild(i);
-            Utils.GenerateObjects(pool, 15);
+            Utils.GenerateObjects(pool, 16);
             foreach (var bullet in pool.GetListOf<BulletBase>(true))
             {
                 if (!pools.ContainsKey(bullet.Type)) pools[bullet.Type] = new ListIteratorBehaivor<BulletBase>();

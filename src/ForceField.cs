@@ -21,9 +21,9 @@ public class ForceField : MonoBehaviour
         if (Time.time >= hideTime) gameObject.SetActive(false);
     }
 
-    private void OnTriggerEnter(Collider other)
+    /// <summary>True when the field stops the bullet: a bullet of anyone but its owner.</summary>
+    public bool Stops(BulletBase bullet)
     {
-        var bullet = other.GetComponent<BulletBase>();
-        if (bullet != null && bullet.Sender != null && owner != null && bullet.Sender.transform != owner) bullet.Hide();
+        return bullet.Sender != null && owner != null && bullet.Sender.transform != owner;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: plain physics, not a physics engine. A Rigidbody moves by its velocity and AddForce changes the velocity; a body on wheels stays on the ground and its braked wheels slow it;
+// Stand-in for the Unity engine: plain physics, not a physics engine. A Rigidbody falls by gravity when it uses it, moves by its velocity, and AddForce changes the velocity; a body on wheels stays on the ground and its braked wheels slow it;
 // casts test the active colliders' bounds; overlaps raise the trigger and collision messages. There is no collision response.
 using System;
 using System.Collections.Generic;
@@ -253,13 +253,14 @@ namespace UnityEngine
             Active().Where(c => (mask & (1 << c.gameObject.layer)) != 0 && c.bounds.SqrDistance(p) <= r * r).ToArray();
         public static bool CheckSphere(Vector3 p, float r, int mask = DefaultRaycastLayers) => OverlapSphere(p, r, mask).Length > 0;
 
-        /// <summary>One physics step: bodies move by their velocity, then overlaps raise the trigger and collision messages.</summary>
+        /// <summary>One physics step: bodies fall by gravity when they use it and move by their velocity, then overlaps raise the trigger and collision messages.</summary>
         internal static void Step()
         {
             float dt = Time.deltaTime;
             foreach (var rb in GameObject.all.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
             {
                 if (rb.isKinematic || dt <= 0) continue;
+                if (rb.useGravity) rb.velocity += Physics.gravity * dt;
                 if (rb.drag > 0) rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
                 var wheels = rb.GetComponentsInChildren<WheelCollider>();
                 float brake = wheels.Sum(w => w.brakeTorque / w.radius) / rb.mass * dt;

@@ -71,11 +71,8 @@ public class BattlePlayTests
     {
         BattleTests.Battle();
         CalmBots();
-        var enemy = WorldController.TankDuelistMapActiveList[0];
-        enemy.transform.position = Player.position + Player.transform.forward * 20;
+        var enemy = EnemyAhead(20);
         var weapons = Player.GetComponent<WeaponController>();
-        foreach (var w in weapons.CurrentWeapons.Values) w.WeaponObject.RotatePoint.rotation = Quaternion.LookRotation(enemy.center - w.WeaponObject.FirePoint.position);
-        Launch.Frames(2);
         Assert.Equal(enemy, AutoTargetController.GetTarget(Player.TargettingTransform, WorldController.PlayerTargets, 300, Player));
 
         float health = enemy.health;
@@ -128,6 +125,8 @@ public class BattlePlayTests
         // The restore window comes after two seconds; a new player comes back there for free.
         var statistics = Launch.Find<DeathmatchStatistics>();
         Assert.True(EngineLoop.RunUntil(() => statistics.gameObject.activeInHierarchy, 10, 0));
+        Assert.True(EngineLoop.RunUntil(() => statistics.FreeRestoreButton.gameObject.activeSelf, 5, 0));
+        Assert.DoesNotContain("DEADMESSAGE", Launch.Text(statistics, "HeadText"));
         statistics.Restore();
         Assert.True(Player.isActive);
     }
@@ -206,6 +205,117 @@ public class BattlePlayTests
         Assert.True(Launch.Find<DeathmatchStatistics>().gameObject.activeSelf);
     }
 
+    /// <summary>Puts the first bot the given distance ahead of the player and turns the player's guns to it.</summary>
+    static MapActiveObject EnemyAhead(float distance)
+    {
+        var enemy = WorldController.TankDuelistMapActiveList[0];
+        enemy.transform.position = Player.position + Player.transform.forward * distance;
+        foreach (var w in Player.GetComponent<WeaponController>().CurrentWeapons.Values)
+            w.WeaponObject.RotatePoint.rotation = Quaternion.LookRotation(enemy.center - w.WeaponObject.FirePoint.position);
+        Launch.Frames(2);
+        return enemy;
+    }
+
+    [Fact]
+    public void DamageDealtIsTheScoreOnTheScoreboard()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        var enemy = EnemyAhead(20);
+        Player.GetComponent<WeaponController>().ShotSpecial();
+        Launch.Frames(20);
+        float dealt = (1 - enemy.health) * enemy.MaxHealth;
+        Assert.True(dealt > 0);
+        Assert.Equal(dealt, DeathmatchStatistics.GetValue(Player, DeathmatchStatistics.StatParamType.Damage), 3);
+        // A kill counts only the health that was left.
+        enemy.Hit(100000, enemy.center, Vector3.forward, Player);
+        Assert.Equal(enemy.MaxHealth, DeathmatchStatistics.GetValue(Player, DeathmatchStatistics.StatParamType.Damage), 3);
+        var row = Resources.FindObjectsOfTypeAll<DeathmatchStatisticsElement>().First(e => e.Name.text == Player.Name);
+        Assert.Equal(enemy.MaxHealth.ToString("F0"), row.Score.text);
+    }
+
+    [Fact]
+    public void ThePlayersShotsHitsAndSniperDamageMakeTheResultsAccuracy()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        EnemyAhead(20);
+        var weapons = Player.GetComponent<WeaponController>();
+        weapons.SniperState = true;
+        weapons.ShotSpecial();
+        Launch.Frames(20);
+        weapons.CurrentWeapons[Weapon.WeaponPlace.Machinegun].WeaponObject.RotatePoint.rotation = Quaternion.LookRotation(Vector3.up);
+        weapons.ShotMachinegun();
+        Launch.Frames(60);
+        var stats = GameController.GameStatsCounter;
+        Assert.Equal(2, stats.GetStats(GameStatsCounter.StatType.ShootCount));
+        Assert.Equal(1, stats.GetStats(GameStatsCounter.StatType.HitCount));
+        // The sniper shot's damage: the main gun's, with the tank's bonus, times the zoom's 2.5.
+        var damage = WeaponList.Items[Weapon.WeaponType.Maingun].BaseDamage * new TankParamsManager(Player.PlayerParams.TankID, StaticData.Technologies[Player.PlayerParams.TankID]).GetBonus(TankStat.StatType.Damage);
+        Assert.Equal(damage * 2.5f, stats.GetStats(GameStatsCounter.StatType.SniperDamage), 3);
+        var window = ResultTests.Finish();
+        Assert.Equal(0.5f.ToString("P0"), Launch.Text(window, "AccuracyCount"));
+    }
+
+    [Fact]
+    public void ARaisedForceFieldStopsEnemyBulletsButNotItsOwners()
+    {
+        BattleTests.Battle(tank: 3);
+        CalmBots();
+        var enemy = EnemyAhead(20);
+        var enemyGun = enemy.GetComponent<WeaponController>().CurrentWeapons[Weapon.WeaponPlace.Machinegun].WeaponObject;
+        enemyGun.RotatePoint.rotation = Quaternion.LookRotation(Player.center - enemyGun.FirePoint.position);
+        var weapons = Player.GetComponent<WeaponController>();
+        weapons.SpecialAction();
+        float health = Player.health, enemyHealth = enemy.health;
+        enemy.GetComponent<WeaponController>().ShotMachinegun();
+        weapons.ShotSpecial();
+        Launch.Frames(30);
+        Assert.Equal(health, Player.health);
+        Assert.True(enemy.health < enemyHealth);
+        // Once the field is down, the same shot hits.
+        Launch.Frames(60 * 6);
+        enemyGun.RotatePoint.rotation = Quaternion.LookRotation(Player.center - enemyGun.FirePoint.position);
+        enemy.GetComponent<WeaponController>().ShotMachinegun();
+        Launch.Frames(30);
+        Assert.True(Player.health < health);
+    }
+
+    [Fact]
+    public void TheAirstrikeShellMarksItsPointWithSmokeAndTheStrikeFollows()
+    {
+        BattleTests.Battle(tank: 5);
+        CalmBots();
+        Player.GetComponent<WeaponController>().SpecialAction();
+        Assert.Single(Flying(BulletController.BulletsType.AirstrikeBullet));
+        Launch.Frames(60);
+        var smoke = Resources.FindObjectsOfTypeAll<AirstrikeMaker>().Single(m => m.gameObject.activeSelf);
+        var enemy = WorldController.TankDuelistMapActiveList[0];
+        enemy.transform.position = smoke.transform.position;
+        float health = enemy.health;
+        Launch.Frames(60 * 3);
+        Assert.Equal(smoke.MissileCount * smoke.MissileCount, Flying(BulletController.BulletsType.MortarBullet).Length);
+        Launch.Frames(60 * 4);
+        Assert.True(enemy.health < health);
+    }
+
+    [Fact]
+    public void ADestroyedTanksDropComesDownAndIsCollected()
+    {
+        BattleTests.Battle();
+        CalmBots();
+        float money = PlayerInfo.Get(PlayerInfo.Param.Money);
+        // As a destroyed tank launches its drop: upwards from above the wreck, here beside the player.
+        var wreck = Player.position + Player.transform.right * 10;
+        CollectableItemsController.Show(CollectableItem.CollectableType.Money, wreck + new Vector3(0, 2, 0), 30, true, Vector3.up * 10);
+        Launch.Frames(60 * 3);
+        var drop = CollectableItemsController.ActiveItems.Single();
+        Assert.Equal(1, drop.transform.position.y, 3);
+        Player.transform.position = new Vector3(drop.transform.position.x, Player.position.y, drop.transform.position.z);
+        Launch.Frames(10);
+        Assert.Equal(money + 30, PlayerInfo.Get(PlayerInfo.Param.Money));
+    }
+
     static BulletBase[] Flying(BulletController.BulletsType type) => Resources.FindObjectsOfTypeAll<BulletBase>().Where(b => b.isActive && b.Type == type).ToArray();
 
     [Fact]
@@ -217,7 +327,7 @@ public class BattlePlayTests
         Player.GetComponent<WeaponController>().ShotMachinegun();
         Assert.Equal(9, Flying(BulletController.BulletsType.ShotgunBullet).Length);
 
-        // Rocket: the blast hurts a tank beside the point of impact; the force field shows around the tank.
+        // Rocket: the blast hurts a tank beside the point of impact.
         BattleTests.Battle(tank: 3);
         CalmBots();
         var enemy = WorldController.TankDuelistMapActiveList[0];
@@ -228,8 +338,6 @@ public class BattlePlayTests
         weapons.ShotSpecial();
         Launch.Frames(60);
         Assert.True(enemy.health < health);
-        weapons.SpecialAction();
-        Assert.True(weapons.CurrentWeapons[Weapon.WeaponPlace.Action].ShootEffect.activeSelf);
 
         // Autotarget rocket: it follows the target that the tank looks at.
         BattleTests.Battle(tank: 4);
@@ -244,12 +352,6 @@ public class BattlePlayTests
         CalmBots();
         WeaponController.CheckPowerOff(Player.center, 10, 5, DestroybleObject.Faction.Enemy);
         Assert.True(((MapActiveObject)Player).isPowerOff);
-
-        // Air strike: a mortar shell falls on the point ahead.
-        BattleTests.Battle(tank: 5);
-        CalmBots();
-        Player.GetComponent<WeaponController>().SpecialAction();
-        Assert.Single(Flying(BulletController.BulletsType.MortarBullet));
 
         // Laser: one beam, aimed again at each shot.
         BattleTests.Battle(tank: 6);

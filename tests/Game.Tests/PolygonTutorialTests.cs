@@ -28,6 +28,7 @@ public class PolygonTutorialTests
         foreach (var target in new[] { tutorial.TargetDuelist0, tutorial.TargetDuelist1 })
             target.MapActiveObject.Hit(10000, target.transform.position, Vector3.forward, player, Weapon.WeaponType.Machingun);
         Assert.True(EngineLoop.RunUntil(() => tutorial.Step == 6, 10, 0));
+        Assert.Contains("binoculars", tutorial.NotePanel.Message.text);
 
         // The binocular kills: a kill without the zoom does not count.
         Assert.True(EngineLoop.RunUntil(() => tutorial.TargetDuelist0.MapActiveObject.isActive, 10, 0));

@@ -14,6 +14,12 @@ public class ResultTests
         BattlePlayTests.CalmBots();
         if (score < 0) DeathmatchStatistics.AddValue(WorldController.TankDuelistMapActiveList[0], DeathmatchStatistics.StatParamType.Score, -score);
         else DeathmatchStatistics.AddValue(Player, DeathmatchStatistics.StatParamType.Score, score);
+        return Finish();
+    }
+
+    /// <summary>Ends the running match and goes on from the scoreboard, as its Next button does.</summary>
+    public static GameWonWindow Finish()
+    {
         GameController.instance.GameOver();
         Launch.Frames(400);
         Launch.Find<DeathmatchStatistics>().Solbetia();
@@ -136,7 +142,8 @@ public class HudTests
         enemy.Hit(100000, enemy.center, Vector3.forward, player, Weapon.WeaponType.Ram);
         var message = Launch.Find<FightUI.FightMessages>().TextField;
         Assert.True(message.gameObject.activeInHierarchy);
-        Assert.StartsWith(Localizator.s("RamKill") + " +", message.text);
+        // The damage made the player first, so the place message may show before the medal's.
+        Assert.True(EngineLoop.RunUntil(() => message.text.StartsWith(Localizator.s("RamKill") + " +"), 5));
         Launch.Frames(30);
         Assert.False(bar.Active);
     }
