@@ -43,7 +43,8 @@ public class ClanJoinField : MonoBehaviour
             {
                 if (c == null) return;
                 ClanWindow.ResetMyClan();
-                ClanWindow.ForceRefresh();
+                // A player without a clan sees the clans list (ClanWindowType.ClansList).
+                ClanWindow.ForceShow(1);
             }) { Values = new[] { GameCenterManager.PlayerID } });
         }
         else
@@ -52,7 +53,8 @@ public class ClanJoinField : MonoBehaviour
             {
                 if (c == null || d == null || d.Count == 0 || d[0][0] != "t") return;
                 ClanWindow.SetMyClan(joined);
-                ClanWindow.ForceRefresh();
+                // The clan as the server now counts it, with the player among its members.
+                ClanWindow.GetMyClan(ClanWindow.ForceRefresh);
             }) { Values = new[] { GameCenterManager.PlayerID, joined.Id } });
         }
     }

@@ -26,6 +26,7 @@ public class HungarController : MonoBehaviour
         AmplitudeParams.SetParams();
         instance = this;
         StaticData.Init(true);
+        QualityWindow.QualityInit(true);
         TankShopWindow.ShowCurrentTank();
         TechnoWindow.CheckDelivery();
         SoundManager.PlayMusic("menu_music");
@@ -35,6 +36,7 @@ public class HungarController : MonoBehaviour
     private IEnumerator Start()
     {
         ScreenController.Init<ShopWindow>();
+        ScreenController.Init<TankShopWindow>();
         if (DataBasePing.NewVersionAvaible)
             UpdateAvaible.ShowStatic(false);
         NewInUpdateWindow.Show();

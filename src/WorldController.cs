@@ -56,6 +56,7 @@ public class WorldController : MonoBehaviour
 
         _currentMission = MissionData.Missions[StaticData.CurrentMission];
         Time.timeScale = 0;
+        QualityWindow.QualityInit(false);
 
         // Camera init
         CameraTransform = FindObjectOfType<MachineCameraPoint>();

@@ -21,6 +21,16 @@ public class HangarTests
         Assert.True(float.Parse(money.Text.text) < PlayerInfo.Get(PlayerInfo.Param.Money));
         Launch.Frames(90);
         Assert.Equal(PlayerInfo.Get(PlayerInfo.Param.Money).ToString("F0"), money.Text.text);
+
+        // The tank badge counts the affordable tanks that the garage has not shown yet, before it is first opened.
+        PlayerInfo.Set(PlayerInfo.Param.Money, 200000);
+        topBar.Shop();
+        topBar.Back();
+        var bottomBar = Launch.Find<HungarBottomBar>();
+        int affordable = TankParamsList.Instant.TankParams.Count(t => !StaticData.BoughtTanks.Contains(t.ID) && PlayerInfo.Check(t.Price));
+        Assert.True(affordable > 0);
+        Assert.True(Launch.Field<GameObject>(bottomBar, "tanksWarningAvaible").activeSelf);
+        Assert.Equal(affordable.ToString(), Launch.Text(bottomBar, "tanksWarningAvaibleText"));
     }
 
     [Fact]
@@ -166,6 +176,11 @@ public class HangarBarsTests
         Assert.Equal(0, Dordevel.SavePrefs.GetInt("Music", 1));
 
         QualityWindow.Show();
+        var resolution = Launch.Find<QualityWindow>().QualitySettings.First(x => x.Type == QualityWindow.QualityField.QualityType.Resolution).Scroll;
+        int width = Screen.width;
+        resolution.value = 0;
+        Assert.Equal(0, PlayerPrefs.GetInt("Quality_Resolution", -1));
+        Assert.True(Screen.width < width);
         QualityWindow.SetSettingStatic(QualityWindow.QualityField.QualityType.ShadowDistance, 0);
         Assert.Equal(0, PlayerPrefs.GetInt("Quality_ShadowDistance", -1));
         Assert.Equal(0f, UnityEngine.QualitySettings.shadowDistance);

@@ -34,6 +34,7 @@ public class OnlineTests
         int group = LeaderboardWindow.GetWeekLeague().Count, lastReward = window.RewardsRows.Where(r => r.gameObject.activeSelf).Max(r => r.transform.GetSiblingIndex());
         var below = window.PlayersRows.Single(r => r.gameObject.activeSelf && r.transform.GetSiblingIndex() == lastReward + 1);
         Assert.Equal((Math.Max(group - 5, 5) + 1).ToString(), Launch.Text(below, "place"));
+        Assert.NotEqual("weekLeague_descr", Launch.Text(window.LeaderboardLeagueTop, "description"));
         var timer = window.LeaderboardLeagueTop.GetComponentInChildren<LeaderboardTimer>();
         Assert.Matches(@"^\d\dh$", Launch.Text(timer, "hour"));
     }
@@ -147,10 +148,16 @@ public class ClanTests
         Assert.True(EngineLoop.RunUntil(() => window.GetComponentsInChildren<LeaderboardPlayerWithButton>().Any(r => Launch.Text(r, "playerName") == "RivalOwner"), 10));
         join.Click();
         Assert.True(EngineLoop.RunUntil(() => StaticData.PlayerParams.Clan == clanId, 10));
-
+        // The window shows the new state: the header counts the player, who is listed, under the leave button.
+        var header = Launch.Field<ClanNameField>(window, "clanNameField");
+        Assert.True(EngineLoop.RunUntil(() => header.Members.text == "2/50" && window.GetComponentsInChildren<LeaderboardPlayerWithButton>().Length == 2, 10));
         Assert.Equal(Localizator.s("clan_leave").ToUpper(), join.ButtonText.text);
+
         join.Click();
         Assert.True(EngineLoop.RunUntil(() => string.IsNullOrEmpty(StaticData.PlayerParams.Clan), 10));
+        Assert.False(join.gameObject.activeSelf);
+        Assert.Empty(window.GetComponentsInChildren<LeaderboardPlayerWithButton>());
+        Assert.True(EngineLoop.RunUntil(() => window.GetComponentsInChildren<ClanRow>().Any(r => Launch.Text(r, "name") == clanName), 10));
         Assert.Equal("none", Server.Query($"select coalesce(clan, 'none') from users where id = '{GameCenterManager.PlayerID}'")[0][0]);
     }
 }

@@ -13,6 +13,8 @@ public class ShopTests
         Launch.Hangar();
         ScreenController.Show<ShopWindow>(new object[] { ShopWindow.ShopType.Gold });
         var shop = Launch.Find<ShopWindow>();
+        Launch.Frames(2);
+        Assert.Equal(PlayerInfo.Get(PlayerInfo.Param.PremiumMoney).ToString("F0"), shop.PremiumMoneyIndicator.Text.text);
         var items = shop.ItemsParent.GetComponentsInChildren<ShopItemField>();
         Assert.Equal(ShopWindowPurchasesList.GetPurchases(ShopWindowPurchases.PurchaseType.PremiumMoney).Count, items.Length);
         Assert.Equal("$1.99", items.Select(i => i.PriceText.text).First(t => t.StartsWith("$")));
@@ -66,6 +68,12 @@ public class ShopTests
         var shop = Launch.Find<PremiumShopWindow>();
         var shown = shop.GetComponentsInChildren<PremiumShopItemField>().Length;
         Assert.Equal(ShopWindowPurchasesList.GetPurchases(ShopWindowPurchases.PurchaseType.PremiumAccaunt).Count(p => !p.AdVideo), shown);
+        // Each pack shows its name and description line as texts, not as their keys.
+        foreach (var item in shop.GetComponentsInChildren<PremiumShopItemField>())
+        {
+            Assert.DoesNotContain("PREMIUMACCAUNT", Launch.Text(item, "nameText"));
+            Assert.DoesNotContain("PREMIUMACCAUNT", Launch.Field<UnityEngine.UI.Text[]>(item, "descriptionText").Single(t => t.gameObject.activeSelf).text);
+        }
         shop.Buy(Pack(ShopWindowPurchases.PurchaseType.PremiumAccaunt, false).ID);
         Assert.False(StaticData.IsPremium);
     }
