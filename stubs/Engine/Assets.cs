@@ -202,6 +202,7 @@ namespace UnityEngine
             }
             else if (type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(AudioClip) || type == typeof(Material))
                 result = Serializer.Blank(type, Path.GetFileName(path));
+            if (result != null) result.resourcePath = path;
             cache[path] = result;
             return result;
         }
@@ -503,7 +504,7 @@ namespace UnityEngine
             if (v is Vector3 v3) return new JsonObject { ["x"] = v3.x, ["y"] = v3.y, ["z"] = v3.z };
             if (v is Vector2 v2) return new JsonObject { ["x"] = v2.x, ["y"] = v2.y };
             if (v is Color c) return new JsonObject { ["r"] = c.r, ["g"] = c.g, ["b"] = c.b, ["a"] = c.a };
-            if (v is Object o) return JsonValue.Create(o.name);
+            if (v is Object o) return JsonValue.Create(o.resourcePath ?? o.name);
             if (v is IList list)
             {
                 var et = t.IsArray ? t.GetElementType() : t.GetGenericArguments().FirstOrDefault() ?? typeof(object);

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: UnityWebRequest and WWW over real HTTP (HttpClient, which follows the http_proxy setting).
+// Stand-in for the Unity engine: UnityWebRequest and WWW over real HTTP (HttpClient, which follows the http_proxy setting);
+// it accepts the certificate that the game server stand-in makes for the hosts it stands in for.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -78,6 +79,9 @@ namespace UnityEngine.Networking
                 {
                     var proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
                     var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), Proxy = string.IsNullOrEmpty(proxy) ? null : new WebProxy(proxy) };
+                    // Besides the certificates that the machine trusts, the one that the game server stand-in makes for the hosts it stands in for.
+                    handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) =>
+                        errors == System.Net.Security.SslPolicyErrors.None || certificate?.Subject.Contains("O=Game server stand-in") == true;
                     using (var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(timeout > 0 ? timeout : 30) })
                     {
                         HttpResponseMessage resp = method == "POST"

@@ -12,6 +12,8 @@ namespace UnityEngine
     public class Object
     {
         internal bool destroyed;
+        /// <summary>The Resources path that the asset was loaded from: JsonUtility writes a reference to it as that path.</summary>
+        internal string resourcePath;
         string _name = "";
         public virtual string name { get => _name; set => _name = value; }
         public HideFlags hideFlags { get; set; }

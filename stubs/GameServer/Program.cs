@@ -3,16 +3,26 @@
 // the HTTP proxy that the client's http_proxy names. It runs the SQL on PostgreSQL (GAME_DB), binding the
 // values v1, v2, ... that the request carries to the placeholders $1, $2, ..., and answers with the column
 // names on the first line and a line for each row, tab-separated; an error gives an empty body.
-// It does not check the hash. Any other request gets 404.
+// It does not check the hash.
+// It also stands in for the spreadsheet host that the client's catalogues download from: a CONNECT to that host
+// is answered over TLS with a certificate that it makes itself (which the engine stand-in accepts), and the two
+// published sheets are served from the tab-separated files in Sheets/. Any other request gets 404.
 using System.Globalization;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Npgsql;
 
 var port = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8765");
 var db = Environment.GetEnvironmentVariable("GAME_DB") ?? "Host=127.0.0.1;Username=postgres;Password=postgres;Database=game";
 using var source = NpgsqlDataSource.Create(db);
+// The published sheets, by the id in their address, and the certificate of the host that publishes them.
+const string sheetHost = "docs.google.com";
+var sheets = new Dictionary<string, string> { ["YOUR_TANK_PARAMS_SPREADSHEET_ID"] = "TankParams.tsv", ["YOUR_TECHNOLOGIES_SPREADSHEET_ID"] = "Technologies.tsv" };
+var certificate = MakeCertificate(sheetHost);
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
 Console.WriteLine($"Game server on 127.0.0.1:{port}");
@@ -28,9 +38,22 @@ async Task Serve(TcpClient client)
     {
         try
         {
-            var stream = client.GetStream();
+            Stream stream = client.GetStream();
             var (method, target, headers, body) = await ReadRequest(stream);
             if (method == null) return;
+            if (method == "CONNECT" && target == sheetHost + ":443")
+            {
+                await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+                var tls = new SslStream(stream);
+                await tls.AuthenticateAsServerAsync(certificate);
+                stream = tls;
+                (method, target, headers, body) = await ReadRequest(stream);
+                var parts = target.Split('/');
+                var sheet = parts.Length > 4 && parts[1] == "spreadsheets" && sheets.TryGetValue(parts[4], out var file) ? Path.Combine(AppContext.BaseDirectory, "Sheets", file) : null;
+                if (sheet == null) await Answer(stream, 404, "");
+                else await Answer(stream, 200, await File.ReadAllTextAsync(sheet));
+                return;
+            }
             var uri = target.StartsWith("http") ? new Uri(target) : new Uri("http://localhost" + target);
             if (method == "CONNECT" || !uri.AbsolutePath.EndsWith("/v3.php"))
             {
@@ -89,7 +112,19 @@ static Dictionary<string, string> Parse(string query)
     return result;
 }
 
-static async Task<(string, string, Dictionary<string, string>, string)> ReadRequest(NetworkStream stream)
+// A self-signed certificate for the host, marked as the stand-in's own (O=Game server stand-in).
+static X509Certificate2 MakeCertificate(string host)
+{
+    using var key = RSA.Create(2048);
+    var request = new CertificateRequest($"CN={host}, O=Game server stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+    var names = new SubjectAlternativeNameBuilder();
+    names.AddDnsName(host);
+    request.CertificateExtensions.Add(names.Build());
+    using var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+    return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
+}
+
+static async Task<(string, string, Dictionary<string, string>, string)> ReadRequest(Stream stream)
 {
     var buffer = new List<byte>();
     var one = new byte[1];
@@ -112,7 +147,7 @@ static async Task<(string, string, Dictionary<string, string>, string)> ReadRequ
     return (first[0], first[1], headers, body);
 }
 
-static async Task Answer(NetworkStream stream, int status, string body)
+static async Task Answer(Stream stream, int status, string body)
 {
     var bytes = Encoding.UTF8.GetBytes(body);
     var head = $"HTTP/1.1 {status} {(status == 200 ? "OK" : "Not Found")}\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n";

@@ -45,3 +45,58 @@ public class DataTests
         Assert.Equal(new[] { "first one=1", "failed True", "third 2" }, order);
     }
 }
+
+/// <summary>The tank and technology catalogues, kept current from their published sheets.</summary>
+public class CatalogueTests
+{
+    /// <summary>Runs until both catalogue downloads have ended: each one's helper object goes when its sheet is parsed.</summary>
+    static bool SheetsParsed() => EngineLoop.RunUntil(() => GameObject.Find("loadObject") == null, 15);
+
+    [Fact]
+    public void ANewDeviceTakesTheSheetsAndTheNextLaunchKeepsThem()
+    {
+        var player = Launch.NewPlayerId();
+        Launch.Hangar(playerId: player);
+        Assert.True(SheetsParsed());
+        Assert.Equal("2", PlayerPrefs.GetString("TankParamsListVersion"));
+        Assert.Equal("2", PlayerPrefs.GetString("TechnologiesListVersion"));
+
+        // The tank shop shows the sheet's price of tank_1 (the built-in one is 4000) to a player of its level.
+        StaticData.PlayerParams.Level = 2;
+        Launch.Find<HungarBottomBar>().Garage();
+        var shop = Launch.Find<TankShopWindow>();
+        shop.GetComponentsInChildren<TankShopListElement>().First(e => e.TankParams.ID == 1).Click();
+        Assert.Equal("3500", shop.TankInfo.BuyPrice.text);
+        // The gun row shows the sheet's first level of class 0, +0.15 (built in +0.1), on the Damage 1.1 of tank 7 against the scale's 2.
+        Launch.Find<HungarTopBar>().Back();
+        Launch.Find<HungarBottomBar>().Techno();
+        Assert.Equal(7, StaticData.PlayerParams.TankID);
+        Assert.Equal("625", Launch.Text(Launch.Find<TechnoWindow>().GetRow(Technology.Type.Gun), "bonusValue"));
+
+        // The next launch reads the saved catalogues before any download.
+        Launch.Fresh(player, keepData: true);
+        Assert.Equal(3500, TankParamsList.GetTank(1).Price.Value);
+        Assert.NotNull(TankParamsList.GetTank(1).Prefab);
+        Assert.Equal(0.15f, TechnologiesList.Instance.Technologies.First(t => t.TechnoType == Technology.Type.Gun).TankClass[0].Levels[0].TankStats[0].Value, 4);
+    }
+
+    [Fact]
+    public void ASavedCatalogueOfAHigherVersionThanTheSheetStaysInUse()
+    {
+        var player = Launch.NewPlayerId();
+        Launch.Hangar(playerId: player);
+        Assert.True(SheetsParsed());
+        // A catalogue saved from a sheet of version 3, as Parser saves one, in which tank_1 costs 2000.
+        var tanks = TankParamsList.Instant.TankParams;
+        tanks.First(t => t.ID == 1).Price.Value = 2000;
+        PlayerPrefs.SetString(SavePrefs.SHA1("TankParamsListTankParams"), SavePrefs.ConvertToHex(SavePrefs.EncryptByRijndael(SavePrefs.SerializeToBytes(tanks))));
+        PlayerPrefs.SetString("TankParamsListVersion", "3");
+
+        Launch.Fresh(player, keepData: true);
+        EngineLoop.LoadScene("Load");
+        Assert.True(EngineLoop.RunUntil(() => Launch.Find<HungarTopBar>()?.gameObject.activeInHierarchy == true, 30));
+        Assert.True(SheetsParsed());
+        Assert.Equal(2000, TankParamsList.GetTank(1).Price.Value);
+        Assert.Equal("3", PlayerPrefs.GetString("TankParamsListVersion"));
+    }
+}

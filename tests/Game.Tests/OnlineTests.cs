@@ -43,7 +43,8 @@ public class OnlineTests
     public void TheWorldLocalAndClanTopsAndTheOfflineLock()
     {
         var player = Launch.NewPlayerId();
-        Server.PutPlayer("Far", 99000000, "zz");
+        // The most experience there can be, so that no player that earlier runs left stands above.
+        Server.PutPlayer("Far", int.MaxValue, "zz");
         Launch.Hangar(playerId: player);
         ScreenController.Show<LeaderboardWindow>();
         var window = Launch.Find<LeaderboardWindow>();
