@@ -100,6 +100,11 @@ public class BulletBase : MonoBehaviour
         if (collider != null || explosionRange > 0)
             ExplosionController.Show(HitExplosion, point, explosionRange > 0 ? damage : 0, faction, explosionRange, explosionForce, Sender, WeaponType);
         if (WeaponType != Weapon.WeaponType.Laser || collider == null) Hide();
-        else transform.position = point;
+        else
+        {
+            // A laser's beam stays on what it hit, without hitting it again, until the next shot aims it.
+            transform.position = point;
+            speed = 0;
+        }
     }
 }

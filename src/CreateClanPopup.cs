@@ -38,7 +38,8 @@ public class CreateClanPopup : StaticWindow<CreateClanPopup>
                 return;
             }
             Hide();
-            ClanWindow.GetMyClan(() => ClanWindow.ForceRefresh());
+            // The player now owns a clan, so the window shows its members list (ClanWindowType.MembersList).
+            ClanWindow.GetMyClan(() => ClanWindow.ForceShow(2));
         }) { Values = new[] { GameCenterManager.PlayerID, name } });
     }
 }

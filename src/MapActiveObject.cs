@@ -79,9 +79,9 @@ public class MapActiveObject : DestroybleObject
         Weapon.WeaponType weaponType = Weapon.WeaponType.None, bool sniperShot = false)
     {
         if (!isActive) return;
-        // The health taken counts as the sender's damage, and so as its score, on the scoreboard.
+        // The health taken from another object counts as the sender's damage, and so as its score, on the scoreboard.
         var attacker = sender as MapActiveObject;
-        if (attacker != null) DeathmatchStatistics.AddValue(attacker, DeathmatchStatistics.StatParamType.Damage, Mathf.Min(damage, _health));
+        if (attacker != null && attacker != this) DeathmatchStatistics.AddValue(attacker, DeathmatchStatistics.StatParamType.Damage, Mathf.Min(damage, _health));
         _health -= damage;
         if (_health <= 0)
         {

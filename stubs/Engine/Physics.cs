@@ -246,7 +246,8 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 dir, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers)
         {
             var ray = new Ray(origin, dir);
-            return Active().Where(c => (mask & (1 << c.gameObject.layer)) != 0).Select(c => c.Cast(ray, 0, out var d) && d <= max ? new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c } : (RaycastHit?)null)
+            // Like Cast, it skips a collider that holds the ray's origin.
+            return Active().Where(c => (mask & (1 << c.gameObject.layer)) != 0).Select(c => c.Cast(ray, 0, out var d) && d > 0 && d <= max ? new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c } : (RaycastHit?)null)
                 .Where(h => h.HasValue).Select(h => h.Value).OrderBy(h => h.distance).ToArray();
         }
         public static Collider[] OverlapSphere(Vector3 p, float r, int mask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>

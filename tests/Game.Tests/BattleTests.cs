@@ -222,7 +222,11 @@ public class BattlePlayTests
         BattleTests.Battle();
         CalmBots();
         var enemy = EnemyAhead(20);
-        Player.GetComponent<WeaponController>().ShotSpecial();
+        // Another tank stands over the gun: the shell starts inside it and flies on to the enemy.
+        var weapons = Player.GetComponent<WeaponController>();
+        var other = WorldController.TankDuelistMapActiveList[1];
+        other.transform.position += weapons.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject.FirePoint.position - other.center;
+        weapons.ShotSpecial();
         Launch.Frames(20);
         float dealt = (1 - enemy.health) * enemy.MaxHealth;
         Assert.True(dealt > 0);
@@ -232,6 +236,15 @@ public class BattlePlayTests
         Assert.Equal(enemy.MaxHealth, DeathmatchStatistics.GetValue(Player, DeathmatchStatistics.StatParamType.Damage), 3);
         var row = Resources.FindObjectsOfTypeAll<DeathmatchStatisticsElement>().First(e => e.Name.text == Player.Name);
         Assert.Equal(enemy.MaxHealth.ToString("F0"), row.Score.text);
+
+        // A rocket that bursts close by hurts its own tank too; only the health taken from the other tank counts.
+        BattleTests.Battle(tank: 3);
+        CalmBots();
+        enemy = EnemyAhead(6);
+        Player.GetComponent<WeaponController>().ShotSpecial();
+        Launch.Frames(20);
+        Assert.True(Player.health < 1);
+        Assert.Equal((1 - enemy.health) * enemy.MaxHealth, DeathmatchStatistics.GetValue(Player, DeathmatchStatistics.StatParamType.Damage), 3);
     }
 
     [Fact]

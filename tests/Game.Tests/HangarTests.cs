@@ -176,6 +176,7 @@ public class HangarBarsTests
         Assert.Equal(0, Dordevel.SavePrefs.GetInt("Music", 1));
 
         QualityWindow.Show();
+        Assert.All(Launch.Find<QualityWindow>().QualitySettings, q => Assert.NotEqual(q.Type.ToString(), q.ScrollName.text));
         var resolution = Launch.Find<QualityWindow>().QualitySettings.First(x => x.Type == QualityWindow.QualityField.QualityType.Resolution).Scroll;
         int width = Screen.width;
         resolution.value = 0;

@@ -117,6 +117,8 @@ public class ClanTests
         popup.NameInput.text = clanName;
         popup.Create();
         Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(StaticData.PlayerParams.Clan), 10));
+        // The new owner sees his clan's members list.
+        Assert.True(EngineLoop.RunUntil(() => window.GetComponentsInChildren<LeaderboardPlayerWithButton>().Length == 1, 10));
 
         var member = Server.PutPlayer("Member", 100);
         Server.Query($"select * from joinClan('{member}', '{StaticData.PlayerParams.Clan}')");

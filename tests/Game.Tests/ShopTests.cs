@@ -108,6 +108,7 @@ public class ShopTests
         list.First(e => e.TankParams.ID == 4).Click();
         Assert.False(shop.TankInfo.BuyButton.activeSelf);
         Assert.True(shop.TankInfo.LockIcon.gameObject.activeSelf);
+        Assert.False(shop.TankInfo.BuyPrice.gameObject.activeInHierarchy);
 
         list.First(e => e.TankParams.ID == 7).Click();
         shop.TankInfo.Equip();
