@@ -250,6 +250,7 @@ public class AnimatedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 			_showTimer.Stop();
 
 		SetColorToImages(DefaultColor);
+		SetColorToSecondaryImages(DefaultColorSecondary);
 
         if (UseSpine && SpineGraphic != null)
 		{
@@ -274,6 +275,9 @@ public class AnimatedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
 	void OnEnable()
 	{
+		if (!_interactable)
+			return;
+
 		if (_pressed)
 			SetPress();
         else

@@ -36,6 +36,7 @@ public class AutotargetSupport : MonoBehaviour
             for (int j = 0; j < enemies.Length; j++)
             {
                 _activeTargetElements[enemies[j]].Hide();
+                TargetElements.Add(_activeTargetElements[enemies[j]]);
             }
 
             _activeTargetElements.Clear();
@@ -58,6 +59,7 @@ public class AutotargetSupport : MonoBehaviour
             for (int j = 0; j < enemies.Length; j++)
             {
                 _activeEnemyHealthBars[enemies[j]].Hide();
+                HealthBars.Add(_activeEnemyHealthBars[enemies[j]]);
             }
 
             _activeEnemyHealthBars.Clear();

@@ -44,6 +44,8 @@ public class BonusManager
         for (int i = 0;i < equipedCards.Count;i++)
         {
             var card = CardList.Cards[equipedCards[i]];
+            for (int j = 0; j < card.Bonuses.Length; j++)
+                AddBonus(card.Bonuses[j]);
         }
 
         // technologies[i] is the upgrade level of TechnologiesList entry i. Levels of 0 or below

@@ -94,7 +94,7 @@ public class CamouflagesShopWindow : AbstractScreen
     {
         var catalog = DecalsList.Decals.Values.OrderBy((x) => x.SortOrder).ToArray();
         CamouflagesShopElement selected = null;
-        int cardIndex = 0;
+        int cardIndex = 1;
         int index = 0;
 
         for (int i = 0; i < catalog.Length; i++)

@@ -286,6 +286,8 @@ public class ClanWindow : AbstractScreen
         {
             clanNameField.Show(myClan);
             clanJoinField.ShowLeave(myClan);
+            if (currentClan != myClan)
+                membersList.Clear();
             GetMembers(myClan != null ? myClan.Id : StaticData.PlayerParams.Clan);
             currentClan = myClan;
         }
@@ -450,7 +452,7 @@ public class ClanWindow : AbstractScreen
             ClansList = clans;
 
         if (instance != null && instance.currentType == ClanWindowType.ClansList)
-            instance.RefreshClans();
+            instance.RefreshClans(instance.searchField.SearchPath);
 
         if (onGet != null)
             onGet();

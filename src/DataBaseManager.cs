@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 
 using UnityEngine;
 using System.Security.Cryptography;
@@ -71,7 +72,7 @@ public static class DataBaseManager
                         Kills = Convert.ToInt32(data[i]);
                         break;
                     case "accu":
-                        Accuracy = Convert.ToSingle(data[i]);
+                        Accuracy = Convert.ToSingle(data[i], CultureInfo.InvariantCulture);
                         break;
                     case "moneygain":
                         MoneyGain = Convert.ToInt32(data[i]);
@@ -168,7 +169,7 @@ public static class DataBaseManager
         }
     }
 
-    public const string ServerAdress = "http://game-server.example/v3.php?";
+    public const string ServerAdress = "https://game-server.example/v3.php?";
     public const string HttpRequestPrefix = "req=";
 
     public static List<PlayerSnapshot> BotsParams = new List<PlayerSnapshot>();
@@ -411,7 +412,7 @@ public static class DataBaseManager
             commandText.Append("',");
             commandText.Append(StaticData.PlayerParams.TankID > 3? 0 : StaticData.PlayerParams.TankID);
             commandText.Append(",'");
-            commandText.Append(MassToString(StaticData.Technologies[StaticData.PlayerParams.TankID]));
+            commandText.Append(MassToString(StaticData.Technologies[StaticData.PlayerParams.TankID > 3? 0 : StaticData.PlayerParams.TankID]));
             commandText.Append("',");
             commandText.Append((int)PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.DeathMatchStart));
             commandText.Append(',');
@@ -423,7 +424,7 @@ public static class DataBaseManager
             commandText.Append(',');
             var accuracy = 0.0;
             if (PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.BulletShot) > 0) accuracy = PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.BulletHit) / PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.BulletShot);
-            commandText.Append(accuracy.ToString("##0.0##"));
+            commandText.Append(accuracy.ToString("##0.0##", CultureInfo.InvariantCulture));
             commandText.Append(',');
             commandText.Append((int)PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.MoneyGain));
             commandText.Append(");");

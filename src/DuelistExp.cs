@@ -39,6 +39,7 @@ public class DuelistExp
         {
             exp.Level++;
             exp.Experience -= need;
+            need = Constants.ExpToLevel(exp.Level + 1);
 
             if (exp.Level > 3 && exp.Level % 2 == 0)
             {

@@ -39,7 +39,7 @@ public class EnemyHealthBar : MonoBehaviour
         _hideColor.a = 0;
 
         _showColorFlag = Color.white;
-        _hideColor = new Color(1, 1, 1, 0);
+        _hideColorFlag = new Color(1, 1, 1, 0);
     }
 
     public void Show(MapActiveObject target, Image skull)

@@ -253,6 +253,7 @@ public class GameRewardWindow : MonoBehaviour {
             });
             _currentSequence.SetUpdate(true);
             _currentSequence.Play();
+            _lastCounter = false;
         };
         DuelWindow.Show();
     }

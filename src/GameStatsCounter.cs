@@ -67,12 +67,10 @@ public class GameStatsCounter
         if (reward.Type == PlayerInfo.Param.Money)
         {
             Add(StatType.MoneyGain, reward.Value);
-            PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.MoneyGain, reward.Value);
         }
         else if (reward.Type == PlayerInfo.Param.PremiumMoney)
         {
             Add(StatType.PremiunMoneyGain, reward.Value);
-            PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.PremiumMoneyGain, reward.Value);
         }
         else if (reward.Type == PlayerInfo.Param.Experience)
         {

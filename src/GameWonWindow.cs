@@ -285,7 +285,7 @@ public class GameWonWindow : ElementAnimator
         {
             if (adRequest)
             {
-                if (Dordevel.DordevelLocator.getPlugin().IsRewardedVideoShowing && Time.unscaledTime - adRequestTime < 2f)
+                if (_rewardVideoShowed || (Dordevel.DordevelLocator.getPlugin().IsRewardedVideoShowing && Time.unscaledTime - adRequestTime < 2f))
                     return;
             }
             else
@@ -303,7 +303,7 @@ public class GameWonWindow : ElementAnimator
 
     public void WithBonus()
     {
-        if (_getReward && Dordevel.DordevelLocator.getPlugin().IsRewardedVideoShowing && Time.unscaledTime - adRequestTime < 2f)
+        if (_getReward && (!adRequest || _rewardVideoShowed || (Dordevel.DordevelLocator.getPlugin().IsRewardedVideoShowing && Time.unscaledTime - adRequestTime < 2f)))
             return;
         Amplitude.Instance.logEvent("ad_show", new Dictionary<string, object> { { "type", "x2" } });
         if (!Dordevel.DordevelLocator.getPlugin().IsRewardedVideoLoaded)

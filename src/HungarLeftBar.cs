@@ -25,6 +25,7 @@ public class HungarLeftBar : MonoBehaviour
         animator = GetComponent<IElementAnimator>();
         if (animator != null)
             animator.Init(false);
+        initialized = true;
     }
 
     public void Show()

@@ -26,6 +26,7 @@ public class HungarRightBar : MonoBehaviour
         var chatTransform = chatWindow.GetComponent<RectTransform>();
         showPosition.Add(StateType.Chat, new Vector3(-chatTransform.sizeDelta.x, rectTransform.anchoredPosition.y));
         animator.SetShowHidePosition(showPosition[StateType.Show], showPosition[StateType.Hide]);
+        initialized = true;
     }
 
     public void Show()

@@ -21,6 +21,11 @@ public class HungarTopBar : AbstractPanel
         RefreshBackButton(ScreenController.GetCurrentScreen());
     }
 
+    private void OnDestroy()
+    {
+        ScreenController.CurrentScreenChanged.RemoveListener(RefreshBackButton);
+    }
+
     private void RefreshBackButton(IScreen screen)
     {
         if (HungarTutorial.isActive)

@@ -540,6 +540,7 @@ public class HungarTutorial : TutorialController
 
     private void OnDestroy()
     {
+        if (_messageTween != null) _messageTween.Kill();
         instantiate = null;
         isActive = false;
     }

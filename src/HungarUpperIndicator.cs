@@ -23,13 +23,15 @@ public class HungarUpperIndicator : MonoBehaviour
     }
 
     public float Offset;
+    private UnityEngine.Events.UnityAction<DeathmatchStatistics.StatParamType, float> _scoreListener;
 
     protected virtual void Start()
     {
         if (Key == PlayerInfo.Param.Experience)
         {
-            DeathmatchStatistics.OnParamChanged.AddListener((type, value) =>
-            { if (type == DeathmatchStatistics.StatParamType.Score) Refresh(PlayerInfo.Param.Experience, value); });
+            _scoreListener = (type, value) =>
+            { if (type == DeathmatchStatistics.StatParamType.Score) Refresh(PlayerInfo.Param.Experience, value); };
+            DeathmatchStatistics.OnParamChanged.AddListener(_scoreListener);
             CurrentValue = DeathmatchStatistics.GetValue(WorldController.PlayerMachine, DeathmatchStatistics.StatParamType.Score);
         }
         else
@@ -37,6 +39,14 @@ public class HungarUpperIndicator : MonoBehaviour
             PlayerInfo.OnParamChanged.AddListener(Refresh);
             CurrentValue = PlayerInfo.Get(Key);
         }
+    }
+
+    protected virtual void OnDestroy()
+    {
+        Stop();
+        PlayerInfo.OnParamChanged.RemoveListener(Refresh);
+        if (DeathmatchStatistics.OnParamChanged != null)
+            DeathmatchStatistics.OnParamChanged.RemoveListener(_scoreListener);
     }
 
     protected void Refresh(PlayerInfo.Param key, float value)

@@ -337,6 +337,7 @@ public class LeaderboardWindow : Dordevel.UI.AbstractScreen
     {
         if (leaderboardLocal)
         {
+            string region = StaticData.PlayerParams.Region;
             DataBaseManager.GetTopLocal((columns, data) =>
             {
                 if (columns == null || data == null)
@@ -354,10 +355,11 @@ public class LeaderboardWindow : Dordevel.UI.AbstractScreen
                     }
 
                     localTop = localTop.OrderBy(x => x.Place).ToList();
-                    localTopRegion = localTop[0].PlayerParams.Region;
                 }
+                localTopRegion = region;
 
-                needRefresh = true;
+                if (localTop.Count > 0)
+                    needRefresh = true;
             });
         }
         else
@@ -379,7 +381,8 @@ public class LeaderboardWindow : Dordevel.UI.AbstractScreen
 
                 worldTop = worldTop.OrderBy(x => x.Place).ToList();
 
-                needRefresh = true;
+                if (worldTop.Count > 0)
+                    needRefresh = true;
             });
         }
     }
@@ -480,7 +483,7 @@ public class LeaderboardWindow : Dordevel.UI.AbstractScreen
     void RequestClans()
     {
         ClanWindow.GetMyClan();
-        ClanWindow.GetClans(10, delegate() { needRefresh = true; });
+        ClanWindow.GetClans(10, delegate() { if (ClanWindow.ClansList.Count > 0) needRefresh = true; });
     }
 
     void ShowLeagueReward(int index, int siblingIndex)
@@ -536,7 +539,7 @@ public class LeaderboardWindow : Dordevel.UI.AbstractScreen
         time = time.AddMilliseconds(100 - time.Millisecond);
         time = time.AddSeconds(60 - time.Second);
         time = time.AddMinutes(60 - time.Minute);
-        if (time.DayOfWeek == DayOfWeek.Monday && time.Hour < 3)
+        if (time.DayOfWeek == DayOfWeek.Monday && time.Hour <= 3)
             time = time.AddHours(3 - time.Hour);
         else
             time = time.AddHours(((7 - (int)time.DayOfWeek) % 7 + 1) * 24 + 3 - time.Hour);

@@ -19,6 +19,7 @@ public class LeagueButton : MonoBehaviour
     Color upColor;
 
     bool colorPlaced;
+    Sequence sequence;
 
 	void Awake ()
     {
@@ -64,7 +65,7 @@ public class LeagueButton : MonoBehaviour
 
     void PlaceAnimation(string newPlace)
     {
-        Sequence sequence = DOTween.Sequence();
+        sequence = DOTween.Sequence();
 
         sequence.Append(place.transform.DOScale(3f, 0.6f));
         sequence.Append(DOVirtual.DelayedCall(0.1f, () => { place.text = newPlace; }));
@@ -76,6 +77,7 @@ public class LeagueButton : MonoBehaviour
 
     void OnDestroy()
     {
+        if (sequence != null) sequence.Kill();
         LeaderboardWindow.OnLeagueGet.RemoveListener(Refresh);
     }
 }

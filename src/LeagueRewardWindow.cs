@@ -33,10 +33,10 @@ public class LeagueRewardWindow : MonoBehaviour
 		{
 			GameObject prefab = Instantiate(Resources.Load("Prefab/LeagueRewardWindow")) as GameObject;
 			instance = prefab.GetComponent<LeagueRewardWindow>();
-			instance.animator = instance.GetComponent<IElementAnimator>();
-			if(instance.animator != null)
-				instance.animator.Init(false);
 		}
+		instance.animator = instance.GetComponent<IElementAnimator>();
+		if(instance.animator != null)
+			instance.animator.Init(false);
 	}
 	public static void ShowStatic(int league,int reward, int lastLeague, bool show)
 	{

@@ -13,7 +13,7 @@ public class MissionInfoString : MonoBehaviour
 		{
 			Icon.sprite = icon;
 			Icon.gameObject.SetActive(true);
-			Icon.color = color;
+			Icon.color = color == new Color() ? Color.white : color;
 		}
 		else
 		{

@@ -17,10 +17,10 @@ public class NewInUpdateWindow : MonoBehaviour
 		{
 			GameObject prefab = Instantiate(Resources.Load("Prefab/Hungar/NewInUpdateWindow")) as GameObject;
 			_instance = prefab.GetComponentInChildren<NewInUpdateWindow>(true);
-			_instance._animator = _instance.GetComponent<IElementAnimator>();
-			if(_instance._animator != null)
-				_instance._animator.Init(false);
 		}
+		_instance._animator = _instance.GetComponent<IElementAnimator>();
+		if(_instance._animator != null)
+			_instance._animator.Init(false);
 	}
 
 	public static void Show()

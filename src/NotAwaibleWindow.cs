@@ -13,10 +13,10 @@ public class NotAwaibleWindow : MonoBehaviour
 		{
 			GameObject prefab = Instantiate(Resources.Load("Prefab/Hungar/NotAwaibleWindow")) as GameObject;
 			_instance = prefab.GetComponentInChildren<NotAwaibleWindow>(true);
-			_instance._animator = _instance.GetComponent<IElementAnimator>();
-			if(_instance._animator != null)
-				_instance._animator.Init(false);
 		}
+		_instance._animator = _instance.GetComponent<IElementAnimator>();
+		if(_instance._animator != null)
+			_instance._animator.Init(false);
 	}
 
 	public static void Show()

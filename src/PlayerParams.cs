@@ -39,7 +39,7 @@ public class PlayerParams
         Clan = _params.Clan;
         ClanName = _params.ClanName;
 
-        if (_params.EquipedCards != null && _params.EquipedCards.Count < 2)
+        if (_params.EquipedCards != null && _params.EquipedCards.Count >= 2)
             EquipedCards = _params.EquipedCards;
 
         if (Level < 1)

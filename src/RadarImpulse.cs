@@ -99,6 +99,7 @@ public class RadarImpulse : Explosion
 
 		isActive = true;
 
+		CancelInvoke("Hide");
 		if (time != -1)
 		{
 			Invoke("Hide", time);
@@ -162,6 +163,8 @@ public class RadarImpulse : Explosion
 
 			if (_targetMapActiveObject != null && !_targetMapActiveObject.isActive)
 			{
+				_followTarget = false;
+				_targetMapActiveObject = null;
 				Hide();
 			}
 		}		

@@ -72,7 +72,7 @@ public class RadarPanel : MonoBehaviour
                 }
                 else if (missionController.SecondaryTargets[i].TargetAction == WorldMissionController.MissionTarget.ActionType.Save)
                 {
-                    _secondaryTargets.Add(new KeyValuePair<MapActiveObject, Image>(element, _greenMarkers[0]));
+                    _friendlyTargets.Add(new KeyValuePair<MapActiveObject, Image>(element, _greenMarkers[0]));
                     _greenMarkers[0].gameObject.SetActive(true);
                     _greenMarkers.RemoveAt(0);
                 }

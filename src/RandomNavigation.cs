@@ -51,10 +51,10 @@ public class RandomNavigation : MonoBehaviour
         }
 
         return
-           point.x > (-_instantiate._leftKoef.y * point.y - _instantiate._leftKoef.z) / _instantiate._leftKoef.x &&
-           point.x < (-_instantiate._rightKoef.y * point.y - _instantiate._rightKoef.z) / _instantiate._rightKoef.x && 
-           point.y < (-_instantiate._topKoef.y * point.y - _instantiate._topKoef.z) / _instantiate._topKoef.x && 
-           point.y > (-_instantiate._botKoef.y * point.y - _instantiate._botKoef.z) / _instantiate._botKoef.x;
+           point.x > (-_instantiate._leftKoef.y * point.z - _instantiate._leftKoef.z) / _instantiate._leftKoef.x &&
+           point.x < (-_instantiate._rightKoef.y * point.z - _instantiate._rightKoef.z) / _instantiate._rightKoef.x && 
+           point.z < (-_instantiate._topKoef.x * point.x - _instantiate._topKoef.z) / _instantiate._topKoef.y && 
+           point.z > (-_instantiate._botKoef.x * point.x - _instantiate._botKoef.z) / _instantiate._botKoef.y;
     }
 
     public static Vector3 GetPoint(Vector3 basePoint, Vector3 point, float deltaDistance, float deltaSide)
@@ -65,9 +65,9 @@ public class RandomNavigation : MonoBehaviour
             Vector3 direction = point - basePoint;
             direction += direction.normalized * deltaDirection;
             float deltaRoute = Random.Range(-deltaSide, deltaSide);
-            direction = new Vector3(direction.z, 0f, -direction.x).normalized * deltaRoute;
+            direction += new Vector3(direction.z, 0f, -direction.x).normalized * deltaRoute;
             NavMeshHit hit;
-            if (NavMesh.SamplePosition(point + direction, out hit, deltaDistance, 1))
+            if (NavMesh.SamplePosition(basePoint + direction, out hit, deltaDistance, 1))
             {
                 return hit.position;
             }

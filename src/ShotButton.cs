@@ -63,10 +63,10 @@ public class ShotButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
     public void OnPointerUp(PointerEventData eventData)
 	{
+		isPressed = false;
 		if (!Interactable)
 			return;
 
-		isPressed = false;
         _canDrag = false;
 	}
 

@@ -52,18 +52,18 @@ public class StaticNavigation : MonoBehaviour
     /// <param name="forward">направление, с учетом которого искать круговорт</param>
     public Vector3 GetRound(Vector3 from, float minDist, float maxDist, Vector3 forward, float recomendedDot = 1)
     {
-        var big = NearestPoints(from, RoundBig, minDist, maxDist, forward);
-        var small = NearestPoints(from, RoundSmall, minDist, maxDist, forward);
+        var big = NearestPoints(from, RoundBig, minDist, maxDist, forward, recomendedDot);
+        var small = NearestPoints(from, RoundSmall, minDist, maxDist, forward, recomendedDot);
 
         var count = Mathf.Max(big.Count, small.Count);
         for (int i = 0; i < count; i++)
         {
-            if (small.Count < count)
+            if (small.Count <= i)
             {
                 return big[i].Value;
             }
 
-            if (big.Count < count)
+            if (big.Count <= i)
             {
                 return small[i].Value;
             }
@@ -104,7 +104,7 @@ public class StaticNavigation : MonoBehaviour
     /// <param name="forward">направление, с учетом которого искать свободную точку</param>
     public Vector3 GetFreePoint(Vector3 from, float minDist, float maxDist, Vector3 forward, float recomendedDot = 1)
     {
-        var nearest = NearestPoints(from, new EnemyRespPoint[] { RoundBig, RoundSmall, OtherPoints }, minDist, maxDist, forward);
+        var nearest = NearestPoints(from, new EnemyRespPoint[] { RoundBig, RoundSmall, OtherPoints }, minDist, maxDist, forward, recomendedDot);
 
         for (int i = 0; i < nearest.Count; i++)
         {

@@ -536,8 +536,6 @@ public class TankController : MapActiveObject
 
 			if (wb != null)
 			{
-				returnFromBorder = null;
-
 				switch (wb.Type)
 				{
 					case WorldBorder.BorderType.Return:
@@ -549,7 +547,7 @@ public class TankController : MapActiveObject
 					case WorldBorder.BorderType.Leave:
 						if (wb == leaveBorder)
 						{
-							returnFromBorder = null;
+							leaveBorder = null;
 
 							if (!isBot)
 							{

@@ -10,6 +10,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using Dordevel;
 
 [CreateAssetMenu(fileName = "Assets/Resources/TankParamsList", menuName = "GameConfigs/Base/TankParamsList", order = 1)]
@@ -34,7 +35,7 @@ public class TankParamsList : ScriptableObject
     static TankParamsList _instant;
     /// <summary>
     /// Host for the download coroutine, since a ScriptableObject cannot run coroutines itself;
-    /// removed by DestroyLoadObject when Parser finishes.
+    /// removed by DestroyLoadObject when Parser finishes or the download fails.
     /// </summary>
     EmptyBehaviour loadObject;
     /// <summary>
@@ -56,7 +57,7 @@ public class TankParamsList : ScriptableObject
                     // higher: with a built-in "2" and a stored "3" the cached array is used, while
                     // a stored "2" leaves the asset as shipped.
                     if (PlayerPrefs.HasKey("TankParamsListVersion") &&
-                        Convert.ToSingle(_instant.Version) < Convert.ToSingle(PlayerPrefs.GetString("TankParamsListVersion")))
+                        Convert.ToSingle(_instant.Version, CultureInfo.InvariantCulture) < Convert.ToSingle(PlayerPrefs.GetString("TankParamsListVersion"), CultureInfo.InvariantCulture))
                     {
                         string key = SavePrefs.SHA1("TankParamsListTankParams");
                         if (PlayerPrefs.HasKey(key))
@@ -181,7 +182,7 @@ public class TankParamsList : ScriptableObject
 
     /// <summary>
     /// Polls once per frame for at most 5 seconds of wall-clock time. A timeout or network error
-    /// logs and ends without parsing, leaving the current data as it is.
+    /// logs, removes the helper object and ends without parsing, leaving the current data as it is.
     /// </summary>
     static IEnumerator LoadFromGD()
     {
@@ -195,14 +196,16 @@ public class TankParamsList : ScriptableObject
         if (!request.isDone || request.error != null)
         {
             // Handle Fail
-            request.Dispose();
             Debug.Log("TankParams LoadFromGD request error");
             Debug.Log(request.error);
+            request.Dispose();
+            DestroyLoadObject();
             yield break;
         }
 
         // Parser works on _instant, which Instant has already set before starting this coroutine.
         Parser(request.text);
+        request.Dispose();
     }
 
     /// <summary>
@@ -220,13 +223,15 @@ public class TankParamsList : ScriptableObject
         if (!request.isDone || request.error != null)
         {
             // Handle Fail
-            request.Dispose();
             Debug.Log("TankParams LoadFromGD request error");
             Debug.Log(request.error);
+            request.Dispose();
+            DestroyLoadObject();
             return;
         }
 
         Parser(request.text);
+        request.Dispose();
     }
 
     /// <summary>
@@ -267,7 +272,7 @@ public class TankParamsList : ScriptableObject
 
             // An equal version is accepted and parsed again; only a missing or strictly lower one
             // is rejected.
-            if (version == null || Convert.ToSingle(version) < Convert.ToSingle(_instant.Version))
+            if (version == null || Convert.ToSingle(version, CultureInfo.InvariantCulture) < Convert.ToSingle(_instant.Version, CultureInfo.InvariantCulture))
             {
                 throw new ArgumentException("version from GD is not correct");
             }
@@ -275,19 +280,20 @@ public class TankParamsList : ScriptableObject
             for (int i = 0; i < rows.Length; i++)
             {
                 string[] rowValues = rows[i].Split('\t');
-                if (rowValues.Length < 1 || string.IsNullOrEmpty(rowValues[0]))
+                // Rows that follow no known tank's "name" row are skipped.
+                if (rowValues.Length < 1 || string.IsNullOrEmpty(rowValues[0]) || (tParams == null && rowValues[0].ToLower() != "name"))
                 {
                     continue;
                 }
                 switch (rowValues[0].ToLower())
                 {
-                    // Selects the tank whose Name equals column 1 exactly. If none matches,
-                    // tParams keeps the previously chosen tank, or stays null before the first
-                    // match.
+                    // Selects the tank whose Name equals column 1, a trailing "\r" aside. If none
+                    // matches, tParams is null until the next "name" row.
                     case "name":
+                        tParams = null;
                         for (int j = 0; j < _instant.TankParams.Length; j++)
                         {
-                            if (_instant.TankParams[j].Name == rowValues[1])
+                            if (_instant.TankParams[j].Name == rowValues[1].Trim())
                             {
                                 tParams = _instant.TankParams[j];
                                 break;
@@ -296,7 +302,7 @@ public class TankParamsList : ScriptableObject
                         break;
                     case "class":
                         // Read as a float and truncated, so "2,0" becomes class 2.
-                        tParams.Class = (int)(Convert.ToSingle(rowValues[1].Replace(',', '.')));
+                        tParams.Class = (int)(Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture));
                         break;
                     case "price":
                         // Column 1 picks the currency, "money" or "crystal"; any other word leaves
@@ -309,7 +315,7 @@ public class TankParamsList : ScriptableObject
                         {
                             tParams.Price.Type = PlayerInfo.Param.PremiumMoney;
                         }
-                        tParams.Price.Value = Convert.ToSingle(rowValues[2].Replace(',', '.'));
+                        tParams.Price.Value = Convert.ToSingle(rowValues[2].Replace(',', '.'), CultureInfo.InvariantCulture);
                         break;
                     case "requirements":
                         // Same pattern as price: "level" or "league" sets the requirement type,
@@ -322,7 +328,7 @@ public class TankParamsList : ScriptableObject
                         {
                             tParams.Requirements.Type = RequirementType.ReqType.League;
                         }
-                        tParams.Requirements.Value = Convert.ToSingle(rowValues[2].Replace(',', '.'));
+                        tParams.Requirements.Value = Convert.ToSingle(rowValues[2].Replace(',', '.'), CultureInfo.InvariantCulture);
                         break;
                     // These rows each overwrite one existing stat (Damage, ShootSpeed, Health,
                     // Speed or Mobility); when the tank has no entry of that type the row is
@@ -332,7 +338,7 @@ public class TankParamsList : ScriptableObject
                         {
                             if (tParams.Params[j].Type == TankStat.StatType.Damage)
                             {
-                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                 break;
                             }
                         }
@@ -342,7 +348,7 @@ public class TankParamsList : ScriptableObject
                         {
                             if (tParams.Params[j].Type == TankStat.StatType.ShootSpeed)
                             {
-                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                 break;
                             }
                         }
@@ -352,7 +358,7 @@ public class TankParamsList : ScriptableObject
                         {
                             if (tParams.Params[j].Type == TankStat.StatType.Health)
                             {
-                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                 break;
                             }
                         }
@@ -362,7 +368,7 @@ public class TankParamsList : ScriptableObject
                         {
                             if (tParams.Params[j].Type == TankStat.StatType.Speed)
                             {
-                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                 break;
                             }
                         }
@@ -372,19 +378,19 @@ public class TankParamsList : ScriptableObject
                         {
                             if (tParams.Params[j].Type == TankStat.StatType.Mobility)
                             {
-                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                 break;
                             }
                         }
                         break;
                     case "strenght":
-                        tParams.Strenght = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                        tParams.Strenght = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                         break;
                     case "experience":
-                        tParams.Experience = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                        tParams.Experience = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                         break;
                     case "coins":
-                        tParams.Coins = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                        tParams.Coins = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                         break;
                     // The value is divided by 100, so a cell of 25 stores 0.25. Unlike the other
                     // stats, a missing Defence entry is added by copying Params into an array one
@@ -395,7 +401,7 @@ public class TankParamsList : ScriptableObject
                         {
                             if (tParams.Params[j].Type == TankStat.StatType.Defence)
                             {
-                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.')) / 100f;
+                                tParams.Params[j].Value = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture) / 100f;
                                 complete = true;
                                 break;
                             }
@@ -410,7 +416,7 @@ public class TankParamsList : ScriptableObject
                             temp[temp.Length - 1] = new TankStat()
                             {
                                 Type = TankStat.StatType.Defence,
-                                Value = Convert.ToSingle(rowValues[1].Replace(',', '.')) / 100f
+                                Value = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture) / 100f
                             };
                             tParams.Params = temp;
                         }
@@ -441,7 +447,7 @@ public class TankParamsList : ScriptableObject
                                 default:
                                     continue;
                             }
-                            p.Value = Convert.ToSingle(rowValues[j].Remove(0, 1).Replace(',', '.'));
+                            p.Value = Convert.ToSingle(rowValues[j].Remove(0, 1).Replace(',', '.'), CultureInfo.InvariantCulture);
                             prList.Add(p);
                         }
                         // The whole list is replaced, so the number of upgrade prices follows the
@@ -458,12 +464,12 @@ public class TankParamsList : ScriptableObject
                             {
                                 break;
                             }
-                            uTime.Add(Convert.ToSingle(rowValues[j].Replace(',', '.')));
+                            uTime.Add(Convert.ToSingle(rowValues[j].Replace(',', '.'), CultureInfo.InvariantCulture));
                         }
                         tParams.UpgradeTimes = uTime.ToArray();
                         break;
                     case "unique price multiplier":
-                        tParams.UniquePriceMultiplier = Convert.ToSingle(rowValues[1].Replace(',', '.'));
+                        tParams.UniquePriceMultiplier = Convert.ToSingle(rowValues[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                         break;
                 }
             }

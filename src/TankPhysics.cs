@@ -67,10 +67,13 @@ public class TankPhysics : MonoBehaviour
 
 		head.transform.localEulerAngles = Vector3.zero;
 
-		_weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject.RotatePoint.localEulerAngles = Vector3.zero;
-		_weaponController.CurrentWeapons[Weapon.WeaponPlace.Machinegun].WeaponObject.RotatePoint.localEulerAngles = Vector3.zero;
-		
-		_gunAngle = _weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject.RotatePoint.localEulerAngles;
+		if (_weaponController.CurrentWeapons.ContainsKey(Weapon.WeaponPlace.SpecialGun))
+		{
+			_weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject.RotatePoint.localEulerAngles = Vector3.zero;
+			_gunAngle = _weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject.RotatePoint.localEulerAngles;
+		}
+		if (_weaponController.CurrentWeapons.ContainsKey(Weapon.WeaponPlace.Machinegun))
+			_weaponController.CurrentWeapons[Weapon.WeaponPlace.Machinegun].WeaponObject.RotatePoint.localEulerAngles = Vector3.zero;
 
 		_isBot = isBot;
 

@@ -49,6 +49,7 @@ public class TargetMessageReward : MonoBehaviour
 		_showColor = HeadText.color;
 		_hideColor = HeadText.color;
 		_hideColor.a = 0f;
+		_initialized = true;
 	}
 
 	public void Show(string message, Price[] reward, Vector3 position)
@@ -65,9 +66,8 @@ public class TargetMessageReward : MonoBehaviour
 		
 		HeadText.text = message;
 		HeadText.color = _hideColor;
-		// Each tween step adds the current value, which eases from 0 to 0.5, onto the stored y, so
-		// the point drifts upward by the running total.
-		_showSequence.Append(DOTween.To(() => 0f, x => _targetPosition.y += x, 0.5f, 2f));
+		// The tweened value eases from 0 to 0.5 above the shown point, so the point drifts upward by 0.5.
+		_showSequence.Append(DOTween.To(() => 0f, x => _targetPosition.y = position.y + x, 0.5f, 2f));
 		_showSequence.Join(DOTween.Sequence().Append(HeadText.DOColor(_showColor, 0.1f)).AppendInterval(1.2f).Append(HeadText.DOColor(_hideColor, 0.7f)));
 		for (int a = 0; a < RewardFields.Length; a++)
 		{

@@ -196,6 +196,7 @@ public class TechnoInfo : MonoBehaviour
                 lockButton.SetActive(false);
                 notificationDelivered.SetActive(true);
                 expandArrowActive = true;
+                bonusValueAvaible = false;
 
                 timer.SetActive(false);
 

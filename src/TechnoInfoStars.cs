@@ -69,8 +69,8 @@ public class TechnoInfoStars : MonoBehaviour
     }
 
     /// <summary>
-    /// Base stars at index total or above are hidden. Upper stars below active are shown at full
-    /// alpha with the class sprite and no animation.
+    /// Base stars at index total or above are hidden. Upper stars below active are shown untinted
+    /// with the class sprite and no animation.
     /// </summary>
     public void Show(int active, int total, int tankClass)
     {
@@ -93,9 +93,7 @@ public class TechnoInfoStars : MonoBehaviour
 
             upperStars[i].gameObject.SetActive(i < active);
             upperStars[i].sprite = upperSprite;
-            Color col = upperStars[i].color;
-            col.a = 1f;
-            upperStars[i].color = col;
+            upperStars[i].color = Color.white;
             EnableAnimation(upperStars[i], false);
         }
     }

@@ -27,7 +27,7 @@ public class TechnoTankParamElem : MonoBehaviour
     {
         Name.text = Localizator.s(name);
         Value.text = (value * 1000f).ToString("F0");
-        int num = (int)((newValue - value) * 1000f);
+        int num = Mathf.RoundToInt((newValue - value) * 1000f);
         if (num == 0)
         {
             DeltaValue.gameObject.SetActive(false);

@@ -8,6 +8,7 @@
  */
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 using Dordevel;
 using System.Collections;
@@ -24,7 +25,7 @@ public class TechnologiesList : ScriptableObject
     public Technology[] Technologies;
     public Sprite[] LevelIcons;
     /// <summary>
-    /// Hosts the download coroutine; destroyed at the end of Parser.
+    /// Hosts the download coroutine; destroyed at the end of Parser or when the download fails.
     /// </summary>
     EmptyBehaviour loadObject;
     static TechnologiesList instance;
@@ -51,7 +52,7 @@ public class TechnologiesList : ScriptableObject
             // Cached tables are used only when their stored version is strictly above the asset's;
             // the version is raised even if the data key is absent.
             if (PlayerPrefs.HasKey("TechnologiesListVersion") &&
-                Convert.ToSingle(instance.Version) < Convert.ToSingle(PlayerPrefs.GetString("TechnologiesListVersion")))
+                Convert.ToSingle(instance.Version, CultureInfo.InvariantCulture) < Convert.ToSingle(PlayerPrefs.GetString("TechnologiesListVersion"), CultureInfo.InvariantCulture))
             {
                 string key = SavePrefs.SHA1("TechnologiesList");
                 if (PlayerPrefs.HasKey(key))
@@ -86,8 +87,8 @@ public class TechnologiesList : ScriptableObject
     }
 
     /// <summary>
-    /// Polls per frame for at most 5 seconds; on timeout or error it logs and stops, keeping the
-    /// current tables.
+    /// Polls per frame for at most 5 seconds; on timeout or error it logs, removes the helper and
+    /// stops, keeping the current tables.
     /// </summary>
     static IEnumerator LoadFromGD()
     {
@@ -100,13 +101,15 @@ public class TechnologiesList : ScriptableObject
         if (!www.isDone || www.error != null)
         {
             // Handle Fail
-            www.Dispose();
             Debug.Log("Technologies LoadFromGD request error");
             Debug.Log(www.error);
+            www.Dispose();
+            DestroyLoadObject();
             yield break;
         }
 
         Parser(www.text);
+        www.Dispose();
     }
 
     /// <summary>
@@ -124,13 +127,15 @@ public class TechnologiesList : ScriptableObject
         if (!www.isDone || www.error != null)
         {
             // Handle Fail
-            www.Dispose();
             Debug.Log("Technologies LoadFromGD request error");
             Debug.Log(www.error);
+            www.Dispose();
+            DestroyLoadObject();
             return;
         }
 
         Parser(www.text);
+        www.Dispose();
     }
 
     /// <summary>
@@ -166,7 +171,7 @@ public class TechnologiesList : ScriptableObject
             }
 
             // An equal version is parsed again.
-            if (version == null || Convert.ToSingle(version) < Convert.ToSingle(instance.Version))
+            if (version == null || Convert.ToSingle(version, CultureInfo.InvariantCulture) < Convert.ToSingle(instance.Version, CultureInfo.InvariantCulture))
             {
                 throw new ArgumentException("version from GD is not correct");
             }
@@ -393,7 +398,7 @@ public class TechnologiesList : ScriptableObject
             }
             else
             {
-                res[i - 1] = Convert.ToSingle(row[i].Replace(',', '.'));
+                res[i - 1] = Convert.ToSingle(row[i].Replace(',', '.'), CultureInfo.InvariantCulture);
             }
         }
         return res;

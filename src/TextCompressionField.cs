@@ -35,6 +35,7 @@ public class TextCompressionField : MonoBehaviour
     [ContextMenu("Refresh Size")]
     public void RefreshSize()
     {
+        CheckComponents();
         var width = textComponent.preferredWidth;
         if (width > MaxWidth)
         {

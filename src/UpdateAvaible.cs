@@ -20,10 +20,10 @@ public class UpdateAvaible : MonoBehaviour
 		{
 			GameObject prefab = Instantiate(Resources.Load("Prefab/Hungar/UpdateAvaible")) as GameObject;
 			instance = prefab.GetComponentInChildren<UpdateAvaible>(true);
-			instance.animator = instance.GetComponent<IElementAnimator>();
-			if(instance.animator != null)
-				instance.animator.Init(false);
 		}
+		instance.animator = instance.GetComponent<IElementAnimator>();
+		if(instance.animator != null)
+			instance.animator.Init(false);
 	}
 	public static void ShowStatic(bool locked)
 	{

@@ -73,6 +73,10 @@ public class WarningMessage : MonoBehaviour
 	
 	public void Hide()
 	{
+		if (_headWaveTween != null)
+		{
+			_headWaveTween.Kill();
+		}
 		if (_showTween != null)
 		{
 			_showTween.Kill();

@@ -241,7 +241,7 @@ public class WeaponController : MonoBehaviour
 				CurrentWeapons[Weapon.WeaponPlace.Action].CurrentDelay = weapon.ReloadSpeed;
 				break;
 		}
-		SoundManager.Play(weapon.ShootSounds, shootingPoint != null);
+		SoundManager.Play(weapon.ShootSounds, shootingPoint != null ? shootingPoint.position : transform.position);
 	}
 
 	public static void CheckPowerOff(Vector3 point, float range, float duration, DestroybleObject.Faction faction)

@@ -461,7 +461,7 @@ public class WorldController : MonoBehaviour
 
             for (int i = 0; i < tempList.Length; i++)
             {
-                tempList[i] = tempStrenght + Random.Range(-1, 1);
+                tempList[i] = tempStrenght + Random.Range(-1, 2);
                 if (tempList[i] < 0) tempList[i] = 0;
                 if (tempList[i] >= TechnologiesList.Instance.Technologies[i].TankClass[thisTank.Class].Levels.Length)
                     tempList[i] = TechnologiesList.Instance.Technologies[i].TankClass[thisTank.Class].Levels.Length - 1;

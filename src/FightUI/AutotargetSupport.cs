@@ -40,6 +40,7 @@ namespace FightUI
                 for (int i = 0; i < keys.Length; i++)
                 {
                     _activeTargetElements[keys[i]].InstantHide();
+                    TargetElements.Add(_activeTargetElements[keys[i]]);
                 }
                  _activeTargetElements.Clear();
             }
@@ -59,6 +60,7 @@ namespace FightUI
                 for (int i = 0; i < keys.Length; i++)
                 {
                     _activeEnemyHealthBars[keys[i]].InstantHide();
+                    HealthBars.Add(_activeEnemyHealthBars[keys[i]]);
                 }
                 _activeEnemyHealthBars.Clear();
             }

@@ -169,12 +169,15 @@ namespace FightUI
 			TopPanel.Show();
 
 			//binoculars panel
-			BinocularsPanel.Init(
-				() => _mechController.health, 
-				() => _weaponController.ShotDelay(Weapon.WeaponPlace.SpecialGun), 
-				_weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].Weapon, 
-				_weaponCursors[_weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject.FirePoint].transform);
-			BinocularsPanel.Show(false);
+			if (_weaponController.CurrentWeapons.ContainsKey(Weapon.WeaponPlace.SpecialGun))
+			{
+				BinocularsPanel.Init(
+					() => _mechController.health, 
+					() => _weaponController.ShotDelay(Weapon.WeaponPlace.SpecialGun), 
+					_weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].Weapon, 
+					_weaponCursors[_weaponController.CurrentWeapons[Weapon.WeaponPlace.SpecialGun].WeaponObject.FirePoint].transform);
+				BinocularsPanel.Show(false);
+			}
 			
 			//statistics panel
 			MapActiveObject[] tankStatsInfos = new MapActiveObject[WorldController.TankDuelistList.Count + 1];

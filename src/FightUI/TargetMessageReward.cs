@@ -40,6 +40,7 @@ namespace FightUI
             _showColor = HeadText.color;
             _hideColor = HeadText.color;
             _hideColor.a = 0f;
+            _initialized = true;
         }
 
         public void Show(string message, Price[] reward, Vector3 position)
@@ -56,7 +57,7 @@ namespace FightUI
             HeadText.color = _hideColor;
             _showSequence.Append(DOTween.To(() => 0f, x =>
             {
-                _targetPosition.y += x;
+                _targetPosition.y = position.y + x;
             }, 0.5f, 2f));
             _showSequence.Join(DOTween.Sequence()
                 .Append(HeadText.DOColor(_showColor, 0.1f))

@@ -44,6 +44,10 @@ namespace FightUI
 
         void OnDestroy()
         {
+            if (headWaveTween != null)
+            {
+                headWaveTween.Kill();
+            }
             instance = null;
         }
 
@@ -118,6 +122,10 @@ namespace FightUI
 
         public void Hide()
         {
+            if (headWaveTween != null)
+            {
+                headWaveTween.Kill();
+            }
 
             if (showTween != null)
             {

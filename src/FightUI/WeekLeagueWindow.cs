@@ -32,12 +32,12 @@ namespace FightUI
             {
                 GameObject window = Instantiate(Resources.Load("Prefab/Game/Windows/WeekLeagueWindow") as GameObject);
                 instance = window.GetComponentInChildren<WeekLeagueWindow>(true);
-                instance.animator = instance.GetComponent<IElementAnimator>();
-                if (instance.animator != null)
-                {
-                    instance.animator.Init(false);
-                }
                 showing = false;
+            }
+            instance.animator = instance.GetComponent<IElementAnimator>();
+            if (instance.animator != null)
+            {
+                instance.animator.Init(false);
             }
         }
 

@@ -3,10 +3,11 @@
 // the HTTP proxy that the client's http_proxy names. It runs the SQL on PostgreSQL (GAME_DB), binding the
 // values v1, v2, ... that the request carries to the placeholders $1, $2, ..., and answers with the column
 // names on the first line and a line for each row, tab-separated; an error gives an empty body.
-// It does not check the hash.
+// It does not check the hash. The client's HTTPS requests to the game's server address come as a CONNECT to that
+// host, which is answered over TLS with a certificate that the stand-in makes itself (which the engine stand-in accepts).
 // It also stands in for the spreadsheet host that the client's catalogues download from: a CONNECT to that host
-// is answered over TLS with a certificate that it makes itself (which the engine stand-in accepts), and the two
-// published sheets are served from the tab-separated files in Sheets/. Any other request gets 404.
+// is answered the same way, and the two published sheets are served from the tab-separated files in Sheets/.
+// Any other request gets 404.
 using System.Globalization;
 using System.Net;
 using System.Net.Security;
@@ -19,10 +20,10 @@ using Npgsql;
 var port = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8765");
 var db = Environment.GetEnvironmentVariable("GAME_DB") ?? "Host=127.0.0.1;Username=postgres;Password=postgres;Database=game";
 using var source = NpgsqlDataSource.Create(db);
-// The published sheets, by the id in their address, and the certificate of the host that publishes them.
-const string sheetHost = "docs.google.com";
+// The published sheets, by the id in their address, and the certificates of the game's server and of the host that publishes them.
+const string sheetHost = "docs.google.com", gameHost = "game-server.example";
 var sheets = new Dictionary<string, string> { ["YOUR_TANK_PARAMS_SPREADSHEET_ID"] = "TankParams.tsv", ["YOUR_TECHNOLOGIES_SPREADSHEET_ID"] = "Technologies.tsv" };
-var certificate = MakeCertificate(sheetHost);
+var certificates = new[] { sheetHost, gameHost }.ToDictionary(host => host + ":443", MakeCertificate);
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
 Console.WriteLine($"Game server on 127.0.0.1:{port}");
@@ -41,18 +42,23 @@ async Task Serve(TcpClient client)
             Stream stream = client.GetStream();
             var (method, target, headers, body) = await ReadRequest(stream);
             if (method == null) return;
-            if (method == "CONNECT" && target == sheetHost + ":443")
+            if (method == "CONNECT" && certificates.TryGetValue(target, out var certificate))
             {
                 await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
                 var tls = new SslStream(stream);
                 await tls.AuthenticateAsServerAsync(certificate);
                 stream = tls;
+                var host = target;
                 (method, target, headers, body) = await ReadRequest(stream);
-                var parts = target.Split('/');
-                var sheet = parts.Length > 4 && parts[1] == "spreadsheets" && sheets.TryGetValue(parts[4], out var file) ? Path.Combine(AppContext.BaseDirectory, "Sheets", file) : null;
-                if (sheet == null) await Answer(stream, 404, "");
-                else await Answer(stream, 200, await File.ReadAllTextAsync(sheet));
-                return;
+                if (method == null) return;
+                if (host == sheetHost + ":443")
+                {
+                    var parts = target.Split('/');
+                    var sheet = parts.Length > 4 && parts[1] == "spreadsheets" && sheets.TryGetValue(parts[4], out var file) ? Path.Combine(AppContext.BaseDirectory, "Sheets", file) : null;
+                    if (sheet == null) await Answer(stream, 404, "");
+                    else await Answer(stream, 200, await File.ReadAllTextAsync(sheet));
+                    return;
+                }
             }
             var uri = target.StartsWith("http") ? new Uri(target) : new Uri("http://localhost" + target);
             if (method == "CONNECT" || !uri.AbsolutePath.EndsWith("/v3.php"))

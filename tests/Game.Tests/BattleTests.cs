@@ -96,6 +96,7 @@ public class BattlePlayTests
         var enemy = WorldController.TankDuelistMapActiveList[0];
         float money = PlayerInfo.Get(PlayerInfo.Param.Money);
         float kills = PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.DeathMatchKill);
+        float moneyGain = PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.MoneyGain) - GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain);
         enemy.Hit(100000, enemy.center, Vector3.forward, Player, Weapon.WeaponType.Ram);
         Assert.False(enemy.isActive);
         Assert.Equal(1, DeathmatchStatistics.GetValue(Player, DeathmatchStatistics.StatParamType.Kill));
@@ -103,6 +104,8 @@ public class BattlePlayTests
         Assert.Equal(kills + 1, PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.DeathMatchKill));
         Assert.Equal(1, FightMedals.GetMedalsCounter()[FightMedals.MedalType.RamKill]);
         Assert.True(PlayerInfo.Get(PlayerInfo.Param.Money) > money);
+        // The kill's money reward counts once in the player's money gain.
+        Assert.Equal(moneyGain + GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain), PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.MoneyGain), 1);
         Assert.Equal(1, GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.DuelTanksDestroyed));
         var log = Launch.Find<FightUI.BattleLog>().GetComponentsInChildren<BattleLogField>();
         Assert.Contains(log, f => Launch.Text(f, "LeftText") == Player.Name && Launch.Field<TextFieldSize>(f, "RightText").text == enemy.Name);

@@ -1,3 +1,6 @@
+using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Dordevel;
 using UnityEngine;
@@ -44,6 +47,27 @@ public class DataTests
         Assert.True(EngineLoop.RunUntil(() => order.Count == 3, 20));
         Assert.Equal(new[] { "first one=1", "failed True", "third 2" }, order);
     }
+
+    [Fact]
+    public void ACommandGoesToTheServerOnlyOverTls()
+    {
+        Launch.Fresh();
+        var proxy = new TcpListener(IPAddress.Loopback, 0);
+        proxy.Start();
+        try
+        {
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+            DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select 'secret' as x;"));
+            var accept = proxy.AcceptTcpClientAsync();
+            Assert.True(accept.Wait(10000));
+            using var client = accept.Result;
+            Assert.Equal("CONNECT game-server.example:443 HTTP/1.1", new StreamReader(client.GetStream()).ReadLine());
+        }
+        finally
+        {
+            proxy.Stop();
+        }
+    }
 }
 
 /// <summary>The tank and technology catalogues, kept current from their published sheets.</summary>
@@ -60,6 +84,8 @@ public class CatalogueTests
         Assert.True(SheetsParsed());
         Assert.Equal("2", PlayerPrefs.GetString("TankParamsListVersion"));
         Assert.Equal("2", PlayerPrefs.GetString("TechnologiesListVersion"));
+        // The sheet's rows of a tank that this catalogue lacks change no other tank.
+        Assert.Equal(0, TankParamsList.GetTank(7).Price.Value);
 
         // The tank shop shows the sheet's price of tank_1 (the built-in one is 4000) to a player of its level.
         StaticData.PlayerParams.Level = 2;
@@ -78,6 +104,29 @@ public class CatalogueTests
         Assert.Equal(3500, TankParamsList.GetTank(1).Price.Value);
         Assert.NotNull(TankParamsList.GetTank(1).Prefab);
         Assert.Equal(0.15f, TechnologiesList.Instance.Technologies.First(t => t.TechnoType == Technology.Type.Gun).TankClass[0].Levels[0].TankStats[0].Value, 4);
+    }
+
+    [Fact]
+    public void ADeviceThatWritesDecimalCommasReadsTheSheetsAndSendsItsStats()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var player = Launch.NewPlayerId();
+            Launch.Hangar(playerId: player);
+            Assert.True(SheetsParsed());
+            Assert.Equal(1.05f, TankParamsList.GetTank(1).Params.First(p => p.Type == TankStat.StatType.Damage).Value, 4);
+            Assert.Equal(0.15f, TechnologiesList.Instance.Technologies.First(t => t.TechnoType == Technology.Type.Gun).TankClass[0].Levels[0].TankStats[0].Value, 4);
+            PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.BulletShot, 4);
+            PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.BulletHit, 1);
+            DataBaseManager.SendPlayerInfo();
+            Assert.True(EngineLoop.RunUntil(() => Server.Query($"select accu from users where id = '{player}'").FirstOrDefault()?[0] == "0.25", 10));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -31,6 +31,14 @@ public class HangarTests
         Assert.True(affordable > 0);
         Assert.True(Launch.Field<GameObject>(bottomBar, "tanksWarningAvaible").activeSelf);
         Assert.Equal(affordable.ToString(), Launch.Text(bottomBar, "tanksWarningAvaibleText"));
+
+        // Once the hangar is gone, its indicators no longer follow the player's money.
+        EngineLoop.LoadScene("Hungar");
+        Assert.True(EngineLoop.RunUntil(() => Launch.Find<HungarTopBar>() != topBar && Launch.Find<HungarTopBar>().gameObject.activeInHierarchy, 30));
+        string shown = money.Text.text;
+        PlayerInfo.Add(PlayerInfo.Param.Money, 500);
+        Launch.Frames(90);
+        Assert.Equal(shown, money.Text.text);
     }
 
     [Fact]
@@ -86,6 +94,9 @@ public class HangarBarsTests
     {
         Launch.Hangar();
         var left = Launch.Find<HungarLeftBar>();
+        // Showing the shown bar again does not first hide it.
+        left.Show();
+        Assert.Equal(1f, left.GetComponent<CanvasGroup>().alpha);
         left.Refresh();
         Assert.False(Launch.Field<GameObject>(left, "premButton").activeSelf);
         Dordevel.SavePrefs.SetInt("PremiumTutorial_complete", 1);
@@ -116,6 +127,7 @@ public class HangarBarsTests
         Launch.Frames(30);
         Assert.True(chat.gameObject.activeSelf);
         right.ShowHideChat();
+        Assert.Equal(1f, right.GetComponent<CanvasGroup>().alpha);
         Launch.Frames(30);
         Assert.False(chat.gameObject.activeSelf);
         right.ShowClan();

@@ -55,6 +55,22 @@ public class OnlineTests
         window.ShowLeaderboardLocal();
         Assert.True(EngineLoop.RunUntil(() => RowNames(window).Contains("Tester"), 10));
         Assert.DoesNotContain("Far", RowNames(window));
+        // The empty top of a region with nobody in it: once its answer is in, the window stops asking.
+        StaticData.PlayerParams.Region = "q" + Guid.NewGuid().ToString("N")[..6];
+        window.ShowLeaderboardLocal();
+        EngineLoop.RunUntil(() => false, 3);
+        var console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            EngineLoop.RunUntil(() => false, 2);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("get local top", log.ToString());
 
         Launch.Fresh(null, keepData: true);
         EngineLoop.LoadScene("Load");

@@ -54,6 +54,13 @@ public class ResultTests
         window.WithBonus();
         Launch.Frames(60);
         Assert.Equal(money + GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain), PlayerInfo.Get(PlayerInfo.Param.Money), 1);
+        // Once the video has paid, neither button pays or moves the rewards again.
+        var left = window.LeftReward.transform.position;
+        window.WithBonus();
+        window.NoBonus();
+        Launch.Frames(10);
+        Assert.Equal(money + GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.MoneyGain), PlayerInfo.Get(PlayerInfo.Param.Money), 1);
+        Assert.Equal(left, window.LeftReward.transform.position);
     }
 
     [Fact]

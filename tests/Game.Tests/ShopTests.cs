@@ -118,7 +118,8 @@ public class ShopTests
     [Fact]
     public void CamouflagesAreBoughtEquippedAndPutOnTheTankWhenTheWindowCloses()
     {
-        Launch.Hangar();
+        var player = Launch.NewPlayerId();
+        Launch.Hangar(playerId: player);
         PlayerInfo.Set(PlayerInfo.Param.Money, 5000);
         Launch.Find<HungarBottomBar>().Camouflages();
         var window = Launch.Find<CamouflagesShopWindow>();
@@ -139,6 +140,13 @@ public class ShopTests
         window.Show(CamouflagesShopWindow.PlaceType.Decal);
         window.GetComponentsInChildren<CamouflagesShopElement>().First(e => e.Item.ID == 1).Click();
         Assert.Equal(1, StaticData.TanksEquipment[StaticData.PlayerParams.TankID][1]);
+
+        // The next launch's boot reads the equipped camouflage and decal back from the save.
+        var equipped = StaticData.PlayerParams.EquipedCards.ToList();
+        Launch.Fresh(player, keepData: true);
+        EngineLoop.LoadScene("Load");
+        Assert.True(EngineLoop.RunUntil(() => StaticData.PlayerParams != null, 30));
+        Assert.Equal(equipped, StaticData.PlayerParams.EquipedCards);
     }
 
     [Fact]
@@ -192,6 +200,12 @@ public class ShopTests
         row.Show(engine, TankParamsList.GetTank(StaticData.PlayerParams.TankID), Launch.Find<TechnoWindow>());
         Assert.True(Launch.Field<GameObject>(row, "lockButton").activeSelf);
         Assert.False(Launch.Field<GameObject>(row, "buyButton").activeSelf);
+        // Opening the locked row previews level 2 as a green star; once it is reached, the star shows untinted.
+        row.Expand(true);
+        row.Expand(false);
+        StaticData.Technologies[StaticData.PlayerParams.TankID][engine.ID] = 2;
+        row.Show(engine, TankParamsList.GetTank(StaticData.PlayerParams.TankID), Launch.Find<TechnoWindow>());
+        Assert.Equal(Color.white, Launch.Field<TechnoInfoStars>(row, "stars").GetComponentsInChildren<UnityEngine.UI.Image>(true).Where(i => i.name == "Upper").ElementAt(1).color);
 
         StaticData.Technologies[StaticData.PlayerParams.TankID][engine.ID] = engine.TankClass[0].Levels.Length;
         row.Show(engine, TankParamsList.GetTank(StaticData.PlayerParams.TankID), Launch.Find<TechnoWindow>());
