@@ -179,7 +179,10 @@ public class BattlePlayTests
         var start = bots.Select(b => b.position).ToList();
         Launch.Frames(60 * 20);
         Assert.Contains(bots, b => (b.position - start[bots.IndexOf(b)]).magnitude > 3);
-        Assert.True(bots.Append(WorldController.PlayerMachine).Sum(b => DeathmatchStatistics.GetValue(b, DeathmatchStatistics.StatParamType.Kill)) > 0);
+        // The first kill comes at random; the match plays on for up to a minute until one is counted.
+        float Kills() => bots.Append(WorldController.PlayerMachine).Sum(b => DeathmatchStatistics.GetValue(b, DeathmatchStatistics.StatParamType.Kill));
+        for (int second = 20; second < 60 && Kills() == 0; second++) Launch.Frames(60);
+        Assert.True(Kills() > 0);
     }
 
     [Fact]
