@@ -1,8 +1,6 @@
-using Hungar.UI;
 using System.Linq;
 using UnityEngine;
 using Dordevel.UI;
-using Dordevel.Utils;
 
 public class CamouflagesShopWindow : AbstractScreen
 {

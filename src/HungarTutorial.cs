@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
 using Dordevel;
-using Dordevel.BaseControllers;
 using Dordevel.UI;
 
 public class HungarTutorial : TutorialController

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MusicTutor;
 using UnityEngine;
 using UnityEngine.UI;
 using Dordevel;

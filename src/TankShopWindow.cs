@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using MusicTutor;
 using UnityEngine;
 using Dordevel;
 using Dordevel.UI;

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Hungar.UI;
-using Dordevel.Utils;
 using Dordevel.UI;
 using GameEvent = System.Action;
 using Dordevel;
