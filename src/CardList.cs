@@ -48,11 +48,8 @@ public class CardList : ScriptableObject
         return Cards.Select(card => card.Name).ToList();
     }
 
-    /// <summary>
-    /// Despite its name, this matches cards by name and returns the Card itself, or null when no
-    /// card has that name.
-    /// </summary>
-    public static Card GetCardId(string name)
+    /// <summary>The card of that name, or null when no card has it.</summary>
+    public static Card GetCard(string name)
     {
         Init();
         return Cards.FirstOrDefault(x => x.Name == name);

@@ -26,12 +26,12 @@ public class ChestList : ScriptableObject
 	public static List<string> GetChestNames()
 	{
 		Init();
-		return Chests.Select((Chest chest) => chest.Name).ToList();
+		return Chests.Select(chest => chest.Name).ToList();
 	}
 
-	public static Chest GetChestId(string name)
+	public static Chest GetChest(string name)
 	{
 		Init();
-		return Chests.FirstOrDefault((Chest x) => x.Name == name);
+		return Chests.FirstOrDefault(x => x.Name == name);
 	}
 }

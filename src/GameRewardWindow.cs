@@ -330,7 +330,7 @@ public class GameRewardWindow : MonoBehaviour {
 
         if (SavePrefs.GetInt("HungarTutorial", 0, false) == 2) {
             SavePrefs.SetInt("HungarTutorial", 3, false);
-            chest = ChestList.GetChestId("TrainingChest01");
+            chest = ChestList.GetChest("TrainingChest01");
         }
         Case.sprite = chest.Icon;
         Medal.transform.localPosition = WonWindow.transform.localPosition + new Vector3(_medalStartPosition.x * 3, 0, 0);

@@ -54,7 +54,7 @@ public static class SoundList
         return Sounds.FirstOrDefault(x => x.Name == name);
     }
 
-    public static AudioClip GetChestId(SoundName name)
+    public static AudioClip GetClip(SoundName name)
     {
         var sound = name == null ? null : Get(name.Name);
         return sound == null ? null : sound.Clip;

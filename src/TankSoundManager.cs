@@ -59,7 +59,7 @@ public class TankSoundManager : MonoBehaviour
 
 	public void Init()
 	{
-		CurrentSource.clip = SoundList.GetChestId(StaySound.Name);
+		CurrentSource.clip = SoundList.GetClip(StaySound.Name);
 		CurrentSource.Play();
 		CurrentSource.volume = 0;
 
@@ -211,7 +211,7 @@ public class TankSoundManager : MonoBehaviour
 		if (from == SoundState.Move || to == SoundState.Move)
 		{
 			_changeSound = from == SoundState.Move ? DropSound : UpSound;
-			ChangeSource.clip = SoundList.GetChestId(_changeSound.Name);
+			ChangeSource.clip = SoundList.GetClip(_changeSound.Name);
 			ChangeSource.volume = 0;
 			ChangeSource.pitch = _changeSound.MinPitch;
 			ChangeSource.Play();
@@ -249,13 +249,13 @@ public class TankSoundManager : MonoBehaviour
 		switch (state)
 		{
 			case SoundState.Stay:
-				return SoundList.GetChestId(StaySound.Name);
+				return SoundList.GetClip(StaySound.Name);
 			case SoundState.Rotate:
-				return SoundList.GetChestId(RotateSound.Name);
+				return SoundList.GetClip(RotateSound.Name);
 			case SoundState.Move:
-				return SoundList.GetChestId(MoveSound.Name);
+				return SoundList.GetClip(MoveSound.Name);
 			default:
-				return SoundList.GetChestId(StaySound.Name);
+				return SoundList.GetClip(StaySound.Name);
 		}
 	}
 
