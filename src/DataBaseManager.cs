@@ -229,14 +229,14 @@ public static class DataBaseManager
             commandText.Append("select * from GetSaveVersion('");
             commandText.Append(GameCenterManager.PlayerID);
             commandText.Append("');");
-            ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), (c, d) =>
+            ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), (columns, data) =>
             {
                 long version = 0;
-                if (c != null && d != null && d.Count > 0)
+                if (columns != null && data != null && data.Count > 0)
                 {
                     try
                     {
-                        version = Convert.ToInt64(d[0][0]);
+                        version = Convert.ToInt64(data[0][0]);
                     }
                     catch (Exception e)
                     {
@@ -268,15 +268,15 @@ public static class DataBaseManager
             commandText.Append("select * from GetSave('");
             commandText.Append(GameCenterManager.PlayerID);
             commandText.Append("');");
-            ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), (c, d) =>
+            ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), (columns, data) =>
             {
-                if (d == null || d.Count == 0 || d[0].Length == 0)
+                if (data == null || data.Count == 0 || data[0].Length == 0)
                 {
                     onGet?.Invoke(null);
                     return;
                 }
-                var dataBase = d[0][0];
-                var saveData = Convert.FromBase64String(dataBase);
+                var saveBase64 = data[0][0];
+                var saveData = Convert.FromBase64String(saveBase64);
                 onGet?.Invoke(saveData);
             }, false, 10));
 
@@ -298,14 +298,14 @@ public static class DataBaseManager
         }
         try
         {
-            var dataBaseText = Convert.ToBase64String(saveData);
+            var saveBase64 = Convert.ToBase64String(saveData);
             var commandText = new StringBuilder();
             commandText.Append("select * from SetSave('");
             commandText.Append(GameCenterManager.PlayerID);
             commandText.Append("','");
             commandText.Append(version);
             commandText.Append("','");
-            commandText.Append(dataBaseText);
+            commandText.Append(saveBase64);
             commandText.Append("');");
 
             ExecuteSQLCommand(new SQLCommandSendOnly(commandText.ToString(), null, true, 10));
@@ -336,7 +336,7 @@ public static class DataBaseManager
             return;
         }
 
-        ExecuteSQLCommand(new SQLCommandGetValues("select * from GetLockVersion();", (c, d) => CheckVersionHandler(c, d, onCheckOver)));
+        ExecuteSQLCommand(new SQLCommandGetValues("select * from GetLockVersion();", (columns, data) => CheckVersionHandler(columns, data, onCheckOver)));
     }
 
     private static void CheckVersionHandler(string[] columns, List<string[]> data, Action onCheckOver)
@@ -487,21 +487,21 @@ public static class DataBaseManager
             commandText.Append(',');
             commandText.Append(count);
             commandText.Append(");");
-            ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), (c, d) =>
+            ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), (columns, data) =>
             {
-                if (c == null || d == null || d.Count == 0)
+                if (columns == null || data == null || data.Count == 0)
                 {
                     return;
                 }
 
-                for (int i = 0; i < d.Count; i++)
+                for (int i = 0; i < data.Count; i++)
                 {
                     var find = false;
 
                     PlayerSnapshot newBotPlayerInfo = null;
                     try
                     {
-                        newBotPlayerInfo = new PlayerSnapshot(c, d[i]);
+                        newBotPlayerInfo = new PlayerSnapshot(columns, data[i]);
                     }
                     catch (Exception)
                     {
@@ -592,11 +592,11 @@ public static class DataBaseManager
 
             ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), onGain));
 
-            Debug.Log("get local top from sql done");
+            Debug.Log("get my league from sql done");
         }
         catch (Exception e)
         {
-            Debug.Log("Exception: DataBaseManager.GetTopLocal sql fail");
+            Debug.Log("Exception: DataBaseManager.GetMyLeague sql fail");
             Debug.Log(e);
         }
     }
@@ -613,7 +613,7 @@ public static class DataBaseManager
 
             ExecuteSQLCommand(new SQLCommandGetValues(commandText.ToString(), onGain));
 
-            Debug.Log("get local top from sql done");
+            Debug.Log("get week league from sql done");
         }
         catch (Exception e)
         {
@@ -661,11 +661,11 @@ public static class DataBaseManager
     }
     private static int[] StringToMass(string data)
     {
-        var c = data.Split(seporator);
-        var result = new int[c.Length];
-        for (int i = 0; i < c.Length; i++)
+        var parts = data.Split(seporator);
+        var result = new int[parts.Length];
+        for (int i = 0; i < parts.Length; i++)
         {
-            result[i] = Convert.ToInt32(c[i]);
+            result[i] = Convert.ToInt32(parts[i]);
         }
         return result;
     }

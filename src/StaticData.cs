@@ -125,13 +125,13 @@ public static class StaticData
 
     private static void InitAd()
     {
-        DordevelPlugin _reklamacLakerPrefab = GameObject.FindObjectOfType<DordevelPlugin>();
-        if (_reklamacLakerPrefab == null)
+        DordevelPlugin adsPlugin = GameObject.FindObjectOfType<DordevelPlugin>();
+        if (adsPlugin == null)
         {
-            _reklamacLakerPrefab = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/DordevelAdsPlugin")).GetComponent<DordevelPlugin>();
+            adsPlugin = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/DordevelAdsPlugin")).GetComponent<DordevelPlugin>();
         }
-        _reklamacLakerPrefab.Init();
-        _reklamacLakerPrefab.HideBanner();
+        adsPlugin.Init();
+        adsPlugin.HideBanner();
         SendSessionAnalitics();
     }
 
@@ -331,7 +331,7 @@ public static class StaticData
 
     public static T LoadPrefData<T>(string prefKey, bool useSPlayerPrefs = true)
     {
-        bool hasKey = false;
+        bool hasKey;
 
         if (useSPlayerPrefs)
             hasKey = SPlayerPrefs.HasKey(prefKey);
