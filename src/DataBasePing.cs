@@ -124,7 +124,7 @@ public class DataBasePing : MonoBehaviour
         if (IsOnline) return true;
         var key = SavePrefs.SHA1("LastVerificationDate");
         if (!PlayerPrefs.HasKey(key)) return false;
-        DateTime time = DateTime.Now;
+        DateTime time;
         try
         {
             time = new DateTime(Convert.ToInt64(PlayerPrefs.GetString(key)));

@@ -24,7 +24,6 @@ public class LoadLevel : MonoBehaviour
         }
         gameObject.SetActive(true);
         StaticController.ReturnCamera();
-        Scene currentScene = SceneManager.GetActiveScene();
         _lastTime = Time.realtimeSinceStartup;
         StartCoroutine(LoadCoroutine());
     }
@@ -33,7 +32,7 @@ public class LoadLevel : MonoBehaviour
     {
         int tutorStep = HungarTutorial.GetStep();
         Vector3 loadingBarPosition = LoadingBarTransform.anchoredPosition;
-        if (tutorStep < 13)
+        if (tutorStep < HungarTutorial.LastStep)
         {
             TutorInfo.SetActive(true);
             loadingBarPosition.y = AnchoredPositionUp;
@@ -56,11 +55,11 @@ public class LoadLevel : MonoBehaviour
         {
             if (loading.progress >= 0.9f)
             {
-                loadingBar.fillAmount = (loading.progress / 0.9f);
+                loadingBar.fillAmount = loading.progress / 0.9f;
             }
             else
             {
-                loadingBar.fillAmount = (loading.progress);
+                loadingBar.fillAmount = loading.progress;
             }
             yield return null;
         }
@@ -77,7 +76,7 @@ public class LoadLevel : MonoBehaviour
             }
             else
             {
-                loadingBar.fillAmount = 0.1f * (loading.progress);
+                loadingBar.fillAmount = 0.1f * loading.progress;
             }
             yield return null;
         }

@@ -70,7 +70,7 @@ public class TankParamsList : ScriptableObject
                         _instant.Version = PlayerPrefs.GetString("TankParamsListVersion");
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
                 // A failure reading the cache is swallowed above, so the built-in data stays in
@@ -84,7 +84,7 @@ public class TankParamsList : ScriptableObject
                     DontDestroyOnLoad(_instant.loadObject.gameObject);
                     _instant.loadObject.StartCoroutine(LoadFromGD());
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
@@ -488,9 +488,9 @@ public class TankParamsList : ScriptableObject
                     SavePrefs.ConvertToHex(SavePrefs.EncryptByRijndael(SavePrefs.SerializeToBytes(_instant.TankParams))));
                 PlayerPrefs.SetString("TankParamsListVersion", version);
             }
-            catch (Exception e) { }
+            catch (Exception) { }
         }
-        catch (Exception e)
+        catch (Exception)
         {
         }
         DestroyLoadObject();

@@ -62,7 +62,7 @@ public class TechnologiesList : ScriptableObject
                 instance.Version = PlayerPrefs.GetString("TechnologiesListVersion");
             }
         }
-        catch (Exception e)
+        catch (Exception)
         {
         }
         try
@@ -73,7 +73,7 @@ public class TechnologiesList : ScriptableObject
             DontDestroyOnLoad(instance.loadObject.gameObject);
             instance.loadObject.StartCoroutine(LoadFromGD());
         }
-        catch (Exception e)
+        catch (Exception)
         {
         }
     }
@@ -207,11 +207,11 @@ public class TechnologiesList : ScriptableObject
                         // last nonzero one has a level.
                         CheckTechologiesLevel(tech, tClass, valuesFloat);
                         sType = TankStat.StatType.Damage;
-                        for (int i2 = 0; i2 < valuesFloat.Length; i2++)
+                        for (int level = 0; level < valuesFloat.Length; level++)
                         {
-                            if (valuesFloat[i2] != 0)
+                            if (valuesFloat[level] != 0)
                             {
-                                valuesFloat[i2] -= 1;
+                                valuesFloat[level] -= 1;
                             }
                         }
                         complete = true;
@@ -221,11 +221,11 @@ public class TechnologiesList : ScriptableObject
                         tech = GetTechnology(Technology.Type.Tower);
                         CheckTechologiesLevel(tech, tClass, valuesFloat);
                         sType = TankStat.StatType.ShootSpeed;
-                        for (int i2 = 0; i2 < valuesFloat.Length; i2++)
+                        for (int level = 0; level < valuesFloat.Length; level++)
                         {
-                            if (valuesFloat[i2] != 0)
+                            if (valuesFloat[level] != 0)
                             {
-                                valuesFloat[i2] -= 1;
+                                valuesFloat[level] -= 1;
                             }
                         }
                         complete = true;
@@ -243,11 +243,11 @@ public class TechnologiesList : ScriptableObject
                         tech = GetTechnology(Technology.Type.Engine);
                         CheckTechologiesLevel(tech, tClass, valuesFloat);
                         sType = TankStat.StatType.Speed;
-                        for (int i2 = 0; i2 < valuesFloat.Length; i2++)
+                        for (int level = 0; level < valuesFloat.Length; level++)
                         {
-                            if (valuesFloat[i2] != 0)
+                            if (valuesFloat[level] != 0)
                             {
-                                valuesFloat[i2] -= 1;
+                                valuesFloat[level] -= 1;
                             }
                         }
                         complete = true;
@@ -257,11 +257,11 @@ public class TechnologiesList : ScriptableObject
                         tech = GetTechnology(Technology.Type.Track);
                         CheckTechologiesLevel(tech, tClass, valuesFloat);
                         sType = TankStat.StatType.Mobility;
-                        for (int i2 = 0; i2 < valuesFloat.Length; i2++)
+                        for (int level = 0; level < valuesFloat.Length; level++)
                         {
-                            if (valuesFloat[i2] != 0)
+                            if (valuesFloat[level] != 0)
                             {
-                                valuesFloat[i2] -= 1;
+                                valuesFloat[level] -= 1;
                             }
                         }
                         complete = true;
@@ -273,11 +273,11 @@ public class TechnologiesList : ScriptableObject
                         tech = GetTechnology(Technology.Type.Defence);
                         CheckTechologiesLevel(tech, tClass, valuesFloat);
                         sType = TankStat.StatType.Defence;
-                        for (int i2 = 0; i2 < valuesFloat.Length; i2++)
+                        for (int level = 0; level < valuesFloat.Length; level++)
                         {
-                            if (valuesFloat[i2] != 0)
+                            if (valuesFloat[level] != 0)
                             {
-                                valuesFloat[i2] /= 100;
+                                valuesFloat[level] /= 100;
                             }
                         }
                         complete = true;
@@ -299,28 +299,28 @@ public class TechnologiesList : ScriptableObject
                 // needed. Zero cells within range still overwrite the stored value.
                 if (complete)
                 {
-                    for (int i2 = 0; i2 < valuesFloat.Length && i2 < tech.TankClass[tClass].Levels.Length; i2++)
+                    for (int level = 0; level < valuesFloat.Length && level < tech.TankClass[tClass].Levels.Length; level++)
                     {
 
-                        if (tech.TankClass[tClass].Levels[i2].TankStats == null ||
-                            tech.TankClass[tClass].Levels[i2].TankStats.Length <= additionInArray)
+                        if (tech.TankClass[tClass].Levels[level].TankStats == null ||
+                            tech.TankClass[tClass].Levels[level].TankStats.Length <= additionInArray)
                         {
                             TankStat[] newStats = new TankStat[additionInArray + 1];
-                            for (int i3 = 0; i3 < newStats.Length; i3++)
+                            for (int slot = 0; slot < newStats.Length; slot++)
                             {
-                                if (tech.TankClass[tClass].Levels[i2].TankStats != null && tech.TankClass[tClass].Levels[i2].TankStats.Length > i3)
+                                if (tech.TankClass[tClass].Levels[level].TankStats != null && tech.TankClass[tClass].Levels[level].TankStats.Length > slot)
                                 {
-                                    newStats[i3] = tech.TankClass[tClass].Levels[i2].TankStats[i3];
+                                    newStats[slot] = tech.TankClass[tClass].Levels[level].TankStats[slot];
                                 }
                                 else
                                 {
-                                    newStats[i3] = new TankStat();
+                                    newStats[slot] = new TankStat();
                                 }
                             }
-                            tech.TankClass[tClass].Levels[i2].TankStats = newStats;
+                            tech.TankClass[tClass].Levels[level].TankStats = newStats;
                         }
-                        tech.TankClass[tClass].Levels[i2].TankStats[additionInArray].Type = sType;
-                        tech.TankClass[tClass].Levels[i2].TankStats[additionInArray].Value = Convert.ToSingle(valuesFloat[i2]);
+                        tech.TankClass[tClass].Levels[level].TankStats[additionInArray].Type = sType;
+                        tech.TankClass[tClass].Levels[level].TankStats[additionInArray].Value = valuesFloat[level];
                     }
                 }
             }
@@ -335,9 +335,9 @@ public class TechnologiesList : ScriptableObject
                     SavePrefs.ConvertToHex(SavePrefs.EncryptByRijndael(SavePrefs.SerializeToBytes(instance.Technologies))));
                 PlayerPrefs.SetString("TechnologiesListVersion", version);
             }
-            catch (Exception e) { }
+            catch (Exception) { }
         }
-        catch (Exception e) { }
+        catch (Exception) { }
         DestroyLoadObject();
     }
 

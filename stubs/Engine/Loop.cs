@@ -297,17 +297,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex => 0;
-        public bool isLoaded => true;
-    }
-    public enum LoadSceneMode { Single, Additive }
     public static class SceneManager
     {
-        public static void LoadScene(string name) => LoadSceneAsync(name);
-        public static void LoadScene(int index) { }
         public static AsyncOperation LoadSceneAsync(string name)
         {
             Debug.Log("LoadSceneAsync(" + name + ")");
@@ -315,7 +306,5 @@ namespace UnityEngine.SceneManagement
             EngineLoop.pendingScenes.Add((name, op));
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => LoadSceneAsync(name);
-        public static Scene GetActiveScene() => new Scene { name = EngineLoop.ActiveScene };
     }
 }
