@@ -45,7 +45,7 @@ public class HungarBottomBar : AbstractScreen
         }
 		ShowTechWarnings();
         base.Show(args);
-		if (!HungarTutorial.isActive && HungarTutorial.GetStep() >= 13)
+		if (!HungarTutorial.isActive && HungarTutorial.GetStep() >= HungarTutorial.LastStep)
 		{
 			rightBar.Show();
 		}
@@ -54,7 +54,7 @@ public class HungarBottomBar : AbstractScreen
 
 	private void ShowTechWarnings()
 	{
-		if (HungarTutorial.isActive || HungarTutorial.GetStep() < 13)
+		if (HungarTutorial.isActive || HungarTutorial.GetStep() < HungarTutorial.LastStep)
 		{
 			technoWarningAvaible.SetActive(false);
 			technoWarningDelivered.SetActive(false);
@@ -186,7 +186,7 @@ public class HungarBottomBar : AbstractScreen
 	{
         base.InstantShow();
 
-		if (!HungarTutorial.isActive && HungarTutorial.GetStep() >= 13)
+		if (!HungarTutorial.isActive && HungarTutorial.GetStep() >= HungarTutorial.LastStep)
 		{
 			rightBar.InstantShow();
 		}
@@ -197,7 +197,7 @@ public class HungarBottomBar : AbstractScreen
 	public override void Return()
 	{
 		base.Return();
-		if (!HungarTutorial.isActive && HungarTutorial.GetStep() >= 13)
+		if (!HungarTutorial.isActive && HungarTutorial.GetStep() >= HungarTutorial.LastStep)
 	    {
 			rightBar.Show();
 	    }

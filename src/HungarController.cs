@@ -56,7 +56,7 @@ public class HungarController : MonoBehaviour
         {
             ScreenController.Init<PlayerNameWindow>();
         }
-        if (HungarTutorial.GetStep() >= 13)
+        if (HungarTutorial.GetStep() >= HungarTutorial.LastStep)
         {
             DataBaseManager.SendPlayerInfo();
             DataBaseManager.GetMyLeague(OnLeagueGet);
@@ -148,7 +148,7 @@ public class HungarController : MonoBehaviour
         if (HungarTutorial.GetStep() > 10)
         {
             ConnectingWindow.Show(Localizator.s("connecting").ToUpper());
-            if (HungarTutorial.GetStep() >= 13)
+            if (HungarTutorial.GetStep() >= HungarTutorial.LastStep)
                 DataBaseManager.SendPlayerInfo();
             DataBaseManager.GetBotsParams(StaticData.PlayerParams.Level, (int)(MissionData.Missions[StaticData.CurrentMission].Value - 1) * 2, StaticController.LoadLevel.LoadScene);
         }
@@ -202,7 +202,7 @@ public class HungarController : MonoBehaviour
 
     public static void ShowAd()
     {
-        if (HungarTutorial.GetStep() < 13 || StaticData.IsPremium)
+        if (HungarTutorial.GetStep() < HungarTutorial.LastStep || StaticData.IsPremium)
             return;
 
         if (StaticData.PlayerParams.Level > 2 && _adCounter % 3 == 2)

@@ -73,7 +73,7 @@ public class HungarLeftBar : MonoBehaviour
             premButton.SetActive(false);
         if (saleTimerCoroutine != null)
             StopCoroutine(saleTimerCoroutine);
-        if (HungarTutorial.isActive || HungarTutorial.GetStep() < 13 || global::SalePopup.CheckAvaible() == false)
+        if (HungarTutorial.isActive || HungarTutorial.GetStep() < HungarTutorial.LastStep || global::SalePopup.CheckAvaible() == false)
         {
             saleButton.SetActive(false);
             Debug.Log("SaleButton Locked");

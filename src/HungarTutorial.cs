@@ -243,11 +243,11 @@ public class HungarTutorial : TutorialController
                 }
                 waitExperienceStep = -1;
                 LockButtons(true);
-                container.TutorialMessage.OnHide = () => { Step = 13; };
+                container.TutorialMessage.OnHide = () => { Step = LastStep; };
                 container.TutorialMessage.Show(Localizator.s("HungarTutorial_message6"));
                 Amplitude.Instance.logEvent("tutorial_complete");
                 break;
-            case 13:
+            case LastStep:
                 SavePrefs.SetInt(TutorialName, LastStep);
                 SavePrefs.SetInt("WinsAfterTutorial", (int)PlayerStatsCounter.GetStat(PlayerStatsCounter.StatType.DeathMatchWon));
                 Active = false;

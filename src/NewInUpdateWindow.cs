@@ -26,7 +26,7 @@ public class NewInUpdateWindow : MonoBehaviour
 	public static void Show()
 	{
     int tutorialStep = HungarTutorial.GetStep();
-    if (tutorialStep < 13)
+    if (tutorialStep < HungarTutorial.LastStep)
     {
       PlayerPrefs.SetString("NewInUpdate", "1.2.2");
       return;

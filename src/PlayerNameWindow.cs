@@ -93,7 +93,7 @@ public class PlayerNameWindow : Dordevel.UI.AbstractScreen
 
     StaticData.Save();
 
-    if (HungarTutorial.GetStep() >= 13)
+    if (HungarTutorial.GetStep() >= HungarTutorial.LastStep)
     {
       DataBaseManager.SendPlayerInfo();
     }
