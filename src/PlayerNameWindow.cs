@@ -22,15 +22,15 @@ public class PlayerNameWindow : Dordevel.UI.AbstractScreen
 
   public override void Show(object[] args = null)
   {
-    this.FlagsMenu.Init(false);
-    this.FlagsMenu.InstantHide();
+    FlagsMenu.Init(false);
+    FlagsMenu.InstantHide();
 
     CheckPlayerRegion();
-    this.FlagImage.sprite = CountryFlagsList.GetFlag(StaticData.PlayerParams.Region);
+    FlagImage.sprite = CountryFlagsList.GetFlag(StaticData.PlayerParams.Region);
     
     if(!string.IsNullOrEmpty(StaticData.PlayerParams.Name))
     {
-      this.InputField.text = StaticData.PlayerParams.Name;
+      InputField.text = StaticData.PlayerParams.Name;
     }
     else
     {
@@ -46,10 +46,10 @@ public class PlayerNameWindow : Dordevel.UI.AbstractScreen
   {
     if(string.IsNullOrEmpty(StaticData.PlayerParams.Region))
     {
-      string searchingLanguage = CountryFlagsList.GetCountryByLang(Application.systemLanguage).ToLower();
-      if(CountryFlagsList.GetFlag(searchingLanguage) != null)
+      string country = CountryFlagsList.GetCountryByLang(Application.systemLanguage).ToLower();
+      if(CountryFlagsList.GetFlag(country) != null)
       {
-        StaticData.PlayerParams.Region = searchingLanguage;
+        StaticData.PlayerParams.Region = country;
       }
       else
       {
@@ -72,7 +72,7 @@ public class PlayerNameWindow : Dordevel.UI.AbstractScreen
       { "show_flag_menu", 1 },
     });
 
-    this.FlagsMenu.Show(this);
+    FlagsMenu.Show(this);
   }
   
   public void Accept()
@@ -101,7 +101,7 @@ public class PlayerNameWindow : Dordevel.UI.AbstractScreen
   
   public void RefreshFlag()
   {
-    this.FlagImage.sprite = CountryFlagsList.GetFlag(StaticData.PlayerParams.Region);
+    FlagImage.sprite = CountryFlagsList.GetFlag(StaticData.PlayerParams.Region);
   }
 
   public override void OnBackPressed()
