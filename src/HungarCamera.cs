@@ -34,7 +34,7 @@ public class HungarCamera : MonoBehaviour, IDragHandler, IPointerDownHandler, IP
 
 	private Sequence _movePositionSequence;
     
-    private static HungarCamera _instantiate;
+    private static HungarCamera _instance;
     
     void Start()
 	{
@@ -50,7 +50,7 @@ public class HungarCamera : MonoBehaviour, IDragHandler, IPointerDownHandler, IP
 		_cameraDistance = (RotatePoint.position - CameraTransform.position).magnitude;
         _cameraBasePosition = CameraTransform.localPosition;
 	    StaticController.Camera.gameObject.SetActive(false);
-        _instantiate = this;
+        _instance = this;
 
 	    _dragged = false;
 	    MovePositionStatic(CameraPositionType.Center);
@@ -162,8 +162,8 @@ public class HungarCamera : MonoBehaviour, IDragHandler, IPointerDownHandler, IP
 
     public static void MovePositionStatic(CameraPositionType positionType)
     {
-        if (_instantiate == null) return;
-        _instantiate.MovePosition(positionType);
+        if (_instance == null) return;
+        _instance.MovePosition(positionType);
     }
     public void MovePosition(CameraPositionType positionType)
 	{
@@ -191,7 +191,7 @@ public class HungarCamera : MonoBehaviour, IDragHandler, IPointerDownHandler, IP
 
 	void OnDestroy()
     {
-        _instantiate = null;
+        _instance = null;
     }
 
 	public enum CameraPositionType

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class RateUsWindow : MonoBehaviour
 {
-	private static RateUsWindow _instantiate;
+	private static RateUsWindow _instance;
 
 	public Text HeadText;
 	public Text MessageText;
@@ -15,7 +15,7 @@ public class RateUsWindow : MonoBehaviour
 
 	private void Awake()
 	{
-		_instantiate = this;
+		_instance = this;
 
 		Hide();
 	}
@@ -25,26 +25,26 @@ public class RateUsWindow : MonoBehaviour
 		if(Dordevel.SavePrefs.HasKey("RateUs"))
 			return;
 
-		if(_instantiate == null)
+		if(_instance == null)
 			GenerateWindow();
 		
-		_instantiate.Show();
+		_instance.Show();
 	}
 	
 	private static void GenerateWindow()
 	{
-		_instantiate = FindObjectOfType<RateUsWindow>();
-		if(_instantiate == null)
+		_instance = FindObjectOfType<RateUsWindow>();
+		if(_instance == null)
 		{
 			GameObject prefab = Instantiate(Resources.Load("Prefab/RateUsWindow")) as GameObject;
-			_instantiate = prefab.GetComponentInChildren<RateUsWindow>(true);
+			_instance = prefab.GetComponentInChildren<RateUsWindow>(true);
 		}
 
-		if(_instantiate.animator == null)
+		if(_instance.animator == null)
 		{
-			_instantiate.animator = _instantiate.GetComponent<IElementAnimator>();
-			if(_instantiate.animator != null)
-				_instantiate.animator.Init(false);
+			_instance.animator = _instance.GetComponent<IElementAnimator>();
+			if(_instance.animator != null)
+				_instance.animator.Init(false);
 		}
 	}
 
@@ -54,9 +54,9 @@ public class RateUsWindow : MonoBehaviour
 
 		MessageText.text = Localizator.s("RateusTitle") + '\n' + Localizator.s("RateusTitle2");
 
-		if(_instantiate.animator != null)
+		if(_instance.animator != null)
 		{
-			_instantiate.animator.Show();
+			_instance.animator.Show();
 		}
 		else
 		{
@@ -68,9 +68,9 @@ public class RateUsWindow : MonoBehaviour
 	{
 		isActive = false;
 
-		if(_instantiate.animator != null)
+		if(_instance.animator != null)
 		{
-			_instantiate.animator.Hide(null);
+			_instance.animator.Hide(null);
 		}
 		else
 		{
@@ -102,6 +102,6 @@ public class RateUsWindow : MonoBehaviour
 
 	void OnDestroy()
 	{
-		_instantiate = null;
+		_instance = null;
 	}
 }
