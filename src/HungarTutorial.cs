@@ -463,8 +463,7 @@ public class HungarTutorial : TutorialController
         container.LineWave.transform.parent = target;
         container.LineWave.transform.localPosition = Vector3.zero;
         container.LineWave.transform.localScale = scale;
-        var localAngle = new Vector3(0, 0, angle);
-        container.LineWave.transform.localEulerAngles = localAngle;
+        container.LineWave.transform.localEulerAngles = new Vector3(0, 0, angle);
         container.LineWave.SetActive(true);
     }
 
@@ -472,8 +471,7 @@ public class HungarTutorial : TutorialController
     {
         var target = canvasTarget.GetComponent<RectTransform>();
         var waveAnimation = message.GetComponent<RectTransform>();
-        var newSize = new Vector2(target.rect.width, target.rect.height);
-        waveAnimation.sizeDelta = newSize;
+        waveAnimation.sizeDelta = new Vector2(target.rect.width, target.rect.height);
         waveAnimation.position = target.position;
         if (string.IsNullOrEmpty(messageText))
         {

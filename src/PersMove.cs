@@ -74,7 +74,7 @@ public class PersMove : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     {
         PointObject.localPosition = _baseRectTransform.rect.center;
         pointStartPos = PointObject.localPosition;
-        maxDelta = (_baseRectTransform.rect.height / 2 * 0.9f);
+        maxDelta = _baseRectTransform.rect.height / 2 * 0.9f;
         Show();
     }
 
