@@ -14,118 +14,117 @@ public class TechnoEquipedPopup : MonoBehaviour
 	private bool initialized;
 	public void Init()
 	{
-		if (this.initialized)
+		if (initialized)
 		{
 			return;
 		}
-		this.animator = base.GetComponent<BasePopup>();
-		this.animator.Init(false);
-		this.animator.InstantHide();
-		this.initialized = true;
+		animator = GetComponent<BasePopup>();
+		animator.Init(false);
+		animator.InstantHide();
+		initialized = true;
 	}
 	public void Show(Technology tech, int level)
 	{
-		Weapon.WeaponType type = Weapon.WeaponType.Maingun;
 		TankParamsManager tankParamsManager = new TankParamsManager(StaticData.PlayerParams.TankID, StaticData.Technologies[StaticData.PlayerParams.TankID]);
-		int[] array = new int[StaticData.Technologies[StaticData.PlayerParams.TankID].Length];
-		for (int i = 0; i < array.Length; i++)
+		int[] previousTechnologies = new int[StaticData.Technologies[StaticData.PlayerParams.TankID].Length];
+		for (int i = 0; i < previousTechnologies.Length; i++)
 		{
-			array[i] = StaticData.Technologies[StaticData.PlayerParams.TankID][i];
+			previousTechnologies[i] = StaticData.Technologies[StaticData.PlayerParams.TankID][i];
 			if (i == tech.ID)
 			{
-				array[i]--;
+				previousTechnologies[i]--;
 			}
 		}
-		TankParamsManager tankParamsManager2 = new TankParamsManager(StaticData.PlayerParams.TankID, array);
-		TankStat.StatType type2;
+		TankParamsManager previousTankParamsManager = new TankParamsManager(StaticData.PlayerParams.TankID, previousTechnologies);
+		TankStat.StatType statType;
 		switch (tech.TechnoType)
 		{
 		case Technology.Type.Armor:
-			type2 = TankStat.StatType.Health;
+			statType = TankStat.StatType.Health;
 			break;
 		case Technology.Type.Engine:
-			type2 = TankStat.StatType.Speed;
+			statType = TankStat.StatType.Speed;
 			break;
 		case Technology.Type.Gun:
-			type2 = TankStat.StatType.Damage;
+			statType = TankStat.StatType.Damage;
 			break;
 		case Technology.Type.Tower:
-			type2 = TankStat.StatType.ShootSpeed;
+			statType = TankStat.StatType.ShootSpeed;
 			break;
 		case Technology.Type.Track:
-			type2 = TankStat.StatType.Mobility;
+			statType = TankStat.StatType.Mobility;
 			break;
 		case Technology.Type.Defence:
-			type2 = TankStat.StatType.Defence;
+			statType = TankStat.StatType.Defence;
 			break;
 		default:
-			type2 = TankStat.StatType.Health;
+			statType = TankStat.StatType.Health;
 			break;
 		}
-		TankStatWithIcon tankStat = TankParamsList.GetTankStat(type2);
-		if (type2 == TankStat.StatType.ShootSpeed)
+		TankStatWithIcon tankStat = TankParamsList.GetTankStat(statType);
+		if (statType == TankStat.StatType.ShootSpeed)
 		{
-			this.Show(tech, level, Localizator.s(tankStat.Type.ToString()), 1f - tankParamsManager2.GetValue(type2) / tankStat.Value, 1f - tankParamsManager.GetValue(type2) / tankStat.Value, tankStat.Icon);
+			Show(tech, level, Localizator.s(tankStat.Type.ToString()), 1f - previousTankParamsManager.GetValue(statType) / tankStat.Value, 1f - tankParamsManager.GetValue(statType) / tankStat.Value, tankStat.Icon);
 			return;
 		}
-		this.Show(tech, level, Localizator.s(tankStat.Type.ToString()), tankParamsManager2.GetValue(type2) / tankStat.Value, tankParamsManager.GetValue(type2) / tankStat.Value, tankStat.Icon);
+		Show(tech, level, Localizator.s(tankStat.Type.ToString()), previousTankParamsManager.GetValue(statType) / tankStat.Value, tankParamsManager.GetValue(statType) / tankStat.Value, tankStat.Icon);
 	}
 	public void Show(Technology tech, int level, string statName, float value, float newValue, Sprite statIcon)
 	{
-		this.Init();
-		this.TankPartIcon.sprite = statIcon;
-		this.UpArrow.gameObject.SetActive(false);
-		this.StatName.text = statName;
-		this.SetValues(value, newValue);
-		this.StatDelta.text = "+" + ((newValue - value) * 1000f).ToString("F0");
-		Color color = this.StatDelta.color;
+		Init();
+		TankPartIcon.sprite = statIcon;
+		UpArrow.gameObject.SetActive(false);
+		StatName.text = statName;
+		SetValues(value, newValue);
+		StatDelta.text = "+" + ((newValue - value) * 1000f).ToString("F0");
+		Color color = StatDelta.color;
 		color.a = 1f;
-		this.StatDelta.color = color;
-		this.StatDelta.gameObject.SetActive(true);
-		this.Stars.ResetAdditionStar();
-		this.Stars.Show(level - 1, tech.TankClass[TankParamsList.GetTank(StaticData.PlayerParams.TankID).Class].Levels.Length, StaticData.PlayerParams.TankID);
-		this.Stars.ShowStar(level - 1, Color.white, false);
-		if (this.animator != null)
+		StatDelta.color = color;
+		StatDelta.gameObject.SetActive(true);
+		Stars.ResetAdditionStar();
+		Stars.Show(level - 1, tech.TankClass[TankParamsList.GetTank(StaticData.PlayerParams.TankID).Class].Levels.Length, StaticData.PlayerParams.TankID);
+		Stars.ShowStar(level - 1, Color.white, false);
+		if (animator != null)
 		{
-			this.animator.OnShow = delegate
+			animator.OnShow = () =>
 			{
-				this.StartAnimation(value, newValue);
+				StartAnimation(value, newValue);
 			};
-			this.animator.Show();
+			animator.Show();
 			return;
 		}
-		base.gameObject.SetActive(true);
-		this.StartAnimation(value, newValue);
+		gameObject.SetActive(true);
+		StartAnimation(value, newValue);
 	}
 	private void StartAnimation(float value, float newValue)
 	{
-		this.UpArrow.gameObject.SetActive(true);
-		this.UpArrow.Play();
-		Timer.StartTimer(2f, delegate
+		UpArrow.gameObject.SetActive(true);
+		UpArrow.Play();
+		Timer.StartTimer(2f, () =>
 		{
-			this.SetValues(newValue, newValue);
-		}, true, delegate(float time)
+			SetValues(newValue, newValue);
+		}, true, time =>
 		{
-			this.SetValues(value + (newValue - value) * (1f - time / 2f), newValue);
+			SetValues(value + (newValue - value) * (1f - time / 2f), newValue);
 		}, 0f);
-		this.StatDeltaAnimation.Play();
+		StatDeltaAnimation.Play();
 	}
 	private void SetValues(float value, float newValue)
 	{
 		if (value < newValue)
 		{
-			this.StatValue.text = (value * 1000f).ToString("F0");
+			StatValue.text = (value * 1000f).ToString("F0");
 			return;
 		}
-		this.StatValue.text = (value * 1000f).ToString("F0");
+		StatValue.text = (value * 1000f).ToString("F0");
 	}
 	public void Hide()
 	{
-		if (this.animator != null)
+		if (animator != null)
 		{
-			this.animator.Hide(null);
+			animator.Hide(null);
 			return;
 		}
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 }
