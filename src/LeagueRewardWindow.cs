@@ -110,9 +110,9 @@ public class LeagueRewardWindow : MonoBehaviour
     		coinText.text = "0";
     		showSequence.Append(coinIcon.DOScale(1, 0.3f));
 				showSequence.Append(
-					DOVirtual.Float(0, coins, .5f, (num) => 
+					DOVirtual.Float(0, coins, .5f, value => 
 					{
-        	  coinText.text = num.ToString("F0");
+        	  coinText.text = value.ToString("F0");
 				  })
 				);
 			}
@@ -128,9 +128,9 @@ public class LeagueRewardWindow : MonoBehaviour
     		crystalText.text = "0";
     		showSequence.Append(crystalIcon.DOScale(1, 0.3f));
 				showSequence.Append(
-					DOVirtual.Float(0, crystals, .5f, (num) => 
+					DOVirtual.Float(0, crystals, .5f, value => 
 					{
-            crystalText.text = num.ToString("F0");
+            crystalText.text = value.ToString("F0");
           })
         );
 			}

@@ -12,7 +12,6 @@ public class TankShopParamField : MonoBehaviour
 	{
 		if (elems == null || elems.Length == 0)
 			elems = ElemsParent.GetComponentsInChildren<TechnoTankParamElem>();
-		Weapon.WeaponType weaponType = Weapon.WeaponType.Maingun;
 		TankParamsManager curTankParamsManager = new TankParamsManager(StaticData.PlayerParams.TankID, StaticData.Technologies[StaticData.PlayerParams.TankID]);
 		TankParamsManager tankParamsManager = new TankParamsManager(tankParams.ID, StaticData.Technologies[tankParams.ID]);
 		int paramsCount = 0;

@@ -118,18 +118,18 @@ public class TankShopWindow : AbstractScreen
 	
 	private void ShowListElements()
 	{
-		int num = 0;
+		int shown = 0;
 		List<TankParams> showedTanks = new List<TankParams>();
 		int tClass = 0;
 		
-		List<TankParams> ordTP = TankParamsList.Instant.TankParams.OrderBy(x => x.Price.Value).ToList();
-		while (showedTanks.Count < ordTP.Count)
+		List<TankParams> tanksByPrice = TankParamsList.Instant.TankParams.OrderBy(x => x.Price.Value).ToList();
+		while (showedTanks.Count < tanksByPrice.Count)
 		{
-			for (int i = 0; i < ordTP.Count; i++)
+			for (int i = 0; i < tanksByPrice.Count; i++)
 			{
-				if (ordTP[i].Class == tClass)
+				if (tanksByPrice[i].Class == tClass)
 				{
-					showedTanks.Add(ordTP[i]);
+					showedTanks.Add(tanksByPrice[i]);
 				}
 			}
 			tClass++;
@@ -137,12 +137,12 @@ public class TankShopWindow : AbstractScreen
 		
 		for (int i = 0; i < showedTanks.Count; i++)
 		{
-			elements[num].Show(showedTanks[i]);
-			num++;
+			elements[shown].Show(showedTanks[i]);
+			shown++;
 		}
 		
-		while (num < elements.Length)
-			elements[num++].Hide();
+		while (shown < elements.Length)
+			elements[shown++].Hide();
 	}
 	
 	public override void Hide(System.Action onHideCallback)

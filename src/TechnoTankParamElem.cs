@@ -27,22 +27,22 @@ public class TechnoTankParamElem : MonoBehaviour
     {
         Name.text = Localizator.s(name);
         Value.text = (value * 1000f).ToString("F0");
-        int num = Mathf.RoundToInt((newValue - value) * 1000f);
-        if (num == 0)
+        int delta = Mathf.RoundToInt((newValue - value) * 1000f);
+        if (delta == 0)
         {
             DeltaValue.gameObject.SetActive(false);
         }
         else
         {
             DeltaValue.gameObject.SetActive(true);
-            if (num > 0)
+            if (delta > 0)
             {
-                DeltaValue.text = "+" + num;
+                DeltaValue.text = "+" + delta;
                 DeltaValue.color = PositiveDeltaColor;
             }
             else
             {
-                DeltaValue.text = num.ToString();
+                DeltaValue.text = delta.ToString();
                 DeltaValue.color = NegativeDeltaColor;
             }
         }
@@ -59,11 +59,11 @@ public class TechnoTankParamElem : MonoBehaviour
             FillOrange.color = FillNegative;
         }
         Icon.sprite = icon;
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
 
     public void Hide()
     {
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 }
