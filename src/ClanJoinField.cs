@@ -39,9 +39,9 @@ public class ClanJoinField : MonoBehaviour
         var joined = clan;
         if (leave)
         {
-            DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from leaveClan($1);", (c, d) =>
+            DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from leaveClan($1);", (columns, data) =>
             {
-                if (c == null) return;
+                if (columns == null) return;
                 ClanWindow.ResetMyClan();
                 // A player without a clan sees the clans list (ClanWindowType.ClansList).
                 ClanWindow.ForceShow(1);
@@ -49,9 +49,9 @@ public class ClanJoinField : MonoBehaviour
         }
         else
         {
-            DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from joinClan($1, $2);", (c, d) =>
+            DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from joinClan($1, $2);", (columns, data) =>
             {
-                if (c == null || d == null || d.Count == 0 || d[0][0] != "t") return;
+                if (columns == null || data == null || data.Count == 0 || data[0][0] != "t") return;
                 ClanWindow.SetMyClan(joined);
                 // The clan as the server now counts it, with the player among its members.
                 ClanWindow.GetMyClan(ClanWindow.ForceRefresh);

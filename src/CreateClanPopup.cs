@@ -30,9 +30,9 @@ public class CreateClanPopup : StaticWindow<CreateClanPopup>
             Message.text = Localizator.s("clan_req_level");
             return;
         }
-        DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from createClan($1, $2);", (c, d) =>
+        DataBaseManager.ExecuteSQLCommand(new SQLCommandGetValues("select * from createClan($1, $2);", (columns, data) =>
         {
-            if (c == null || d == null || d.Count == 0 || string.IsNullOrEmpty(d[0][0]))
+            if (columns == null || data == null || data.Count == 0 || string.IsNullOrEmpty(data[0][0]))
             {
                 Message.text = Localizator.s("clan_name_taken");
                 return;
