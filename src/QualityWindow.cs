@@ -361,7 +361,7 @@ public class QualityWindow : MonoBehaviour
             QualitySettings[i].Scroll.onValueChanged.RemoveAllListeners();
             QualitySettings[i].Scroll.value = PlayerPrefs.GetInt("Quality_" + QualitySettings[i].Type, QualitySettings[i].Recomended);
             int fieldIndex = i;
-            QualitySettings[i].Scroll.onValueChanged.AddListener(delegate (float val)
+            QualitySettings[i].Scroll.onValueChanged.AddListener(val =>
             {
                 SetSetting(QualitySettings[fieldIndex].Type, (int)val);
                 PlayerPrefs.SetInt("Quality_" + QualitySettings[fieldIndex].Type, (int)val);
@@ -370,7 +370,7 @@ public class QualityWindow : MonoBehaviour
             if (QualitySettings[i].Type == QualityField.QualityType.Resolution)
             {
                 QualitySettings[fieldIndex].Scroll.interactable = true;
-                QualitySettings[i].Scroll.onValueChanged.AddListener(delegate (float val)
+                QualitySettings[i].Scroll.onValueChanged.AddListener(val =>
                 {
                     QualitySettings[fieldIndex].Scroll.interactable = false;
                     DOVirtual.DelayedCall(1f, () => QualitySettings[fieldIndex].Scroll.interactable = true);
