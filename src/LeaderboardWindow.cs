@@ -483,7 +483,7 @@ public class LeaderboardWindow : Dordevel.UI.AbstractScreen
     void RequestClans()
     {
         ClanWindow.GetMyClan();
-        ClanWindow.GetClans(10, delegate() { if (ClanWindow.ClansList.Count > 0) needRefresh = true; });
+        ClanWindow.GetClans(10, () => { if (ClanWindow.ClansList.Count > 0) needRefresh = true; });
     }
 
     void ShowLeagueReward(int index, int siblingIndex)
