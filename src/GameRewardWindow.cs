@@ -267,7 +267,7 @@ public class GameRewardWindow : MonoBehaviour {
         ExpTextLose.text = "0";
         ExpWon.SetActive(false);
         DuelMedal.gameObject.SetActive(false);
-        DuelWindow.OnShow = delegate {
+        DuelWindow.OnShow = () => {
             _currentSequence = DOTween.Sequence();
             _currentSequence.AppendInterval(0.1f);
             var reward = (int)GameController.GameStatsCounter.GetStats(GameStatsCounter.StatType.ExperienceGain);
@@ -485,7 +485,7 @@ public class GameRewardWindow : MonoBehaviour {
             return;
         }
         if (DordevelLocator.getPlugin().IsRewardedVideoLoaded) {
-            DordevelLocator.getPlugin().ShowRewardedVideoAd(AdsRewardCrutch.CreateAdsRewardCrutch(delegate () {
+            DordevelLocator.getPlugin().ShowRewardedVideoAd(AdsRewardCrutch.CreateAdsRewardCrutch(() => {
                 PlayerInfo.Add(PlayerInfo.Param.Money, _rewards[0, 1] - _rewards[0, 0]);
                 PlayerStatsCounter.AddStat(PlayerStatsCounter.StatType.MoneyGain, _rewards[0, 1] - _rewards[0, 0]);
                 PlayerInfo.Add(PlayerInfo.Param.Experience, _rewards[1, 1] - _rewards[1, 0]);
@@ -496,7 +496,7 @@ public class GameRewardWindow : MonoBehaviour {
                 GetReward();
             }).SetAdsRewardShowed);
         } else {
-            PopupWindow.Show(Localizator.s("video_ad"), Localizator.s("video_ad_not_ready"), 1, delegate () {
+            PopupWindow.Show(Localizator.s("video_ad"), Localizator.s("video_ad_not_ready"), 1, () => {
                 PopupWindow.HideStatic();
                 _bonusReward = false;
                 GetReward();
@@ -512,9 +512,9 @@ public class GameRewardWindow : MonoBehaviour {
             }
             _currentSequence = DOTween.Sequence();
             float scaleX = 1;
-            CanvasScaler cs = GetComponentInParent<CanvasScaler>();
-            if (cs != null) {
-                scaleX = 1 / cs.transform.localScale.x;
+            CanvasScaler canvasScaler = GetComponentInParent<CanvasScaler>();
+            if (canvasScaler != null) {
+                scaleX = 1 / canvasScaler.transform.localScale.x;
             }
             if (_bonusReward) {
                 var newPosition = LeftReward.localPosition;
@@ -523,7 +523,7 @@ public class GameRewardWindow : MonoBehaviour {
                 newPosition = RightReward.localPosition;
                 newPosition.x = 0;
                 _currentSequence.Join(RightReward.DOLocalMove(newPosition, 0.3f, false));
-                _currentSequence.OnComplete(delegate () {
+                _currentSequence.OnComplete(() => {
                     GetReward();
                 });
             } else {
@@ -533,7 +533,7 @@ public class GameRewardWindow : MonoBehaviour {
                 newPosition = LeftReward.localPosition;
                 newPosition.x = 0;
                 _currentSequence.Join(LeftReward.DOLocalMove(newPosition, 0.3f, false));
-                _currentSequence.OnComplete(delegate () {
+                _currentSequence.OnComplete(() => {
                     GetReward();
                 });
             }
@@ -552,7 +552,7 @@ public class GameRewardWindow : MonoBehaviour {
             bonusLightSequence.AppendInterval(0.1f);
             bonusLightSequence.Append(lightTransform.DOLocalMove(_bonusLightPosition * -1, 0.7f, false));
             bonusLightSequence.SetUpdate(true);
-            bonusLightSequence.OnComplete(delegate () {
+            bonusLightSequence.OnComplete(() => {
                 lightTransform.localPosition = _bonusLightPosition;
             });
             if (silver > 0) {
@@ -610,7 +610,7 @@ public class GameRewardWindow : MonoBehaviour {
                 _currentSequence.Join(DOTween.To(() => 0, x => { TopBarGoldIndicator.text = (_premiumMoneyCounterStartValue + x).ToString(); }, gold, time));
             }
             _currentSequence.AppendInterval(0.3f);
-            _currentSequence.OnComplete(delegate () {
+            _currentSequence.OnComplete(() => {
                 TopBarSilverIndicator.text = PlayerInfo.Get(PlayerInfo.Param.Money).ToString("F0");
                 TopBarGoldIndicator.text = PlayerInfo.Get(PlayerInfo.Param.PremiumMoney).ToString("F0");
                 bonusLightSequence.Kill(true);

@@ -61,26 +61,26 @@ public class GameWonRewardField: MonoBehaviour
         if (money > 0)
         {
             _showSequence.Append(RewardMoney.transform.DOScale(1, moneyShowTime));
-            _showSequence.Append(DOVirtual.Float(0, money, moneyCounterTime, num => RewardMoneyText.text = num.ToString("F0")));
+            _showSequence.Append(DOVirtual.Float(0, money, moneyCounterTime, value => RewardMoneyText.text = value.ToString("F0")));
         }
         if (crystal > 0)
         {
             _showSequence.Append(RewardCrystal.transform.DOScale(1, moneyShowTime));
-            _showSequence.Append(DOVirtual.Float(0, crystal, moneyCounterTime, num => RewardCrystalText.text = num.ToString("F0")));
+            _showSequence.Append(DOVirtual.Float(0, crystal, moneyCounterTime, value => RewardCrystalText.text = value.ToString("F0")));
         }
         if (experience > 0)
         {
             _showSequence.Append(RewardExp.transform.DOScale(1, moneyShowTime));
-            _showSequence.Append(DOVirtual.Float(0, experience, moneyCounterTime, num => RewardExpText.text = num.ToString("F0")));
+            _showSequence.Append(DOVirtual.Float(0, experience, moneyCounterTime, value => RewardExpText.text = value.ToString("F0")));
         }
         if (bonus)
         {
             _showSequence.Append(DOVirtual.DelayedCall(0.1f, () => BonusAnimator.Play("GameWonRewardFieldMissionRewardBonus"), true));
 
             _showSequence.AppendInterval(0.2f);
-            _showSequence.Append(DOVirtual.Float(money, bonusMoney, moneyCounterTime, num => RewardMoneyText.text = num.ToString("F0")));
-            _showSequence.Join(DOVirtual.Float(crystal, bonusCrystal, moneyCounterTime, num => RewardCrystalText.text = num.ToString("F0")));
-            _showSequence.Join(DOVirtual.Float(experience, bonusExperience, moneyCounterTime, num => RewardExpText.text = num.ToString("F0")));
+            _showSequence.Append(DOVirtual.Float(money, bonusMoney, moneyCounterTime, value => RewardMoneyText.text = value.ToString("F0")));
+            _showSequence.Join(DOVirtual.Float(crystal, bonusCrystal, moneyCounterTime, value => RewardCrystalText.text = value.ToString("F0")));
+            _showSequence.Join(DOVirtual.Float(experience, bonusExperience, moneyCounterTime, value => RewardExpText.text = value.ToString("F0")));
         }
         _showSequence.SetUpdate(true);
         _showSequence.Play();

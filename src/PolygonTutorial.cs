@@ -109,13 +109,13 @@ public class PolygonTutorial : TutorialController
                 WorldController.FightUi.SpecialShot.gameObject.SetActive(false);
                 WorldController.FightUi.BinocularsButton.gameObject.SetActive(false);
                 BaseControlMessage.Show();
-                BaseControlMessage.OnHide = delegate
+                BaseControlMessage.OnHide = () =>
                 {
                     Step = 1;
                     BaseControlMessage.OnHide = null;
                 };
                 Amplitude.Instance.logEvent("tutorial_start");
-                DOVirtual.DelayedCall(1f, delegate
+                DOVirtual.DelayedCall(1f, () =>
                 {
                     Dordevel.SavePrefs.SetInt("FirstLaunchGraphic_fail", 0, false);
                 });
@@ -148,7 +148,7 @@ public class PolygonTutorial : TutorialController
                 Amplitude.Instance.logEvent("tutorial_c_point", new Dictionary<string, object> { { "num", 3 } });
                 ThirdWaypoint.gameObject.SetActive(false);
                 DOVirtual.DelayedCall(1f, NotePanel.Hide);
-                NotePanel.OnHide = delegate
+                NotePanel.OnHide = () =>
                 {
                     Step = 5;
                     NotePanel.OnHide = null;
@@ -188,7 +188,7 @@ public class PolygonTutorial : TutorialController
                 TargetArrow.Hide();
                 EllipseButtonWave.gameObject.SetActive(false);
                 MissionCompete.Show(Localizator.s("mission_complete").ToUpper(), string.Empty, 0f);
-                DOVirtual.DelayedCall(5f, delegate
+                DOVirtual.DelayedCall(5f, () =>
                 {
                     GameController.instance.Hungar();
                 });
@@ -270,9 +270,9 @@ public class PolygonTutorial : TutorialController
                     }
                     NotePanel.Show(Localizator.s("PilygonTutorial_message5"), "2/2", 0f);
                     NoteMessage.Show(Localizator.s("good_job"), string.Empty, 2f);
-                    DOVirtual.DelayedCall(2f, delegate
+                    DOVirtual.DelayedCall(2f, () =>
                     {
-                        NotePanel.OnHide = delegate
+                        NotePanel.OnHide = () =>
                         {
                             Step = 6;
                             NotePanel.OnHide = null;
@@ -305,7 +305,7 @@ public class PolygonTutorial : TutorialController
                     TankDuelist deadTank = target.GetComponent<TankDuelist>();
                     if (deadTank != null)
                     {
-                        DOVirtual.DelayedCall(2f, delegate {
+                        DOVirtual.DelayedCall(2f, () => {
                             Vector3 oldPos = deadTank.transform.position;
                             deadTank.ReInit();
                             deadTank.LockMind("Stay", true);
@@ -328,9 +328,9 @@ public class PolygonTutorial : TutorialController
                 {
                     TargetArrow.Hide();
                     NoteMessage.Show(Localizator.s("good_job"), string.Empty, 2f);
-                    DOVirtual.DelayedCall(2f, delegate
+                    DOVirtual.DelayedCall(2f, () =>
                     {
-                        NotePanel.OnHide = delegate
+                        NotePanel.OnHide = () =>
                         {
                             Step = 7;
                             NotePanel.OnHide = null;

@@ -174,7 +174,7 @@ public class TopPanel : ElementAnimator
         seq.AppendInterval(1f);
         seq.Append(startText.transform.DOLocalMove(Vector3.zero, 0.6f));
         seq.Join(startText.transform.DOScale(0f, 0.6f));
-        seq.OnComplete(delegate
+        seq.OnComplete(() =>
         {
           startText.gameObject.SetActive(false);  
         });

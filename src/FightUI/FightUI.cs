@@ -98,7 +98,7 @@ namespace FightUI
 						
 			CameraControll.gameObject.SetActive(true);
 
-			_mechController.OnHealthChange.AddListener((float val) => TopPanel.HealthBar.fillAmount = val);	
+			_mechController.OnHealthChange.AddListener(val => TopPanel.HealthBar.fillAmount = val);	
 			TopPanel.HealthBar.fillAmount = _mechController.health;
 			TopPanel.Name.text = _mechController.Name;
 
@@ -247,7 +247,7 @@ namespace FightUI
 				StaticData.Technologies[StaticData.PlayerParams.TankID],
 				() => MoveControl.Direction);
 
-			_mechController.OnHealthChange.AddListener((float val) => TopPanel.HealthBar.fillAmount = val);
+			_mechController.OnHealthChange.AddListener(val => TopPanel.HealthBar.fillAmount = val);
 			TopPanel.HealthBar.fillAmount = _mechController.health;
 
 			ShowBinoculars(false);
