@@ -67,12 +67,12 @@ public class BinocularsPanel : MonoBehaviour
     {
         healthCount.text = health().ToString("P0");
         healthFill.fillAmount = health();
-        var r = reload();
-        if (r < 0)
-            r = 0;
+        var progress = reload();
+        if (progress < 0)
+            progress = 0;
 
-        r = 1 - r;
-        reloadFill.fillAmount = r;
+        progress = 1 - progress;
+        reloadFill.fillAmount = progress;
 
         var cursorPosition = zoomActive ? basePosition : cursorTransform.localPosition;
         var delta = cursorPosition - movablePanel.localPosition;

@@ -150,8 +150,8 @@ namespace FightUI
             }
             _myTransform.localScale = new Vector3(scale, scale, scale);
             Distance.text = distance.ToString("F0") + " m";
-            var s = 1f/scale;
-            Distance.transform.localScale = new Vector3(s, s, s);
+            var inverseScale = 1f/scale;
+            Distance.transform.localScale = new Vector3(inverseScale, inverseScale, inverseScale);
         }
 
         private void SetFactionColor (DestroybleObject.Faction faction)

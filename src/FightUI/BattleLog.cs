@@ -101,13 +101,13 @@ namespace FightUI
         public static void Show(DestroybleObject sender = null, IconType icon = IconType.Kill, DestroybleObject target = null, float hideDelay = 5f)
         {
             CheckInstance();
-            var sndr = sender as MapActiveObject;
-            var str1 = sndr == null || sender == target ? string.Empty : sndr.Name;
+            var senderObject = sender as MapActiveObject;
+            var senderName = senderObject == null || sender == target ? string.Empty : senderObject.Name;
 
-            var targ = target as MapActiveObject;
-            var str2 = targ == null ? string.Empty : targ.Name;
+            var targetObject = target as MapActiveObject;
+            var targetName = targetObject == null ? string.Empty : targetObject.Name;
 
-            Show(str2, instance.icons[icon], str1, hideDelay);
+            Show(targetName, instance.icons[icon], senderName, hideDelay);
         }
     }
 }

@@ -142,16 +142,16 @@ namespace FightUI
                         SetReward(_messageList[0].MissionTarget.Rewards);
                         break;
                     case MessageInfo.MessageType.Destroyed:
-                        var bp = GetBuildingPart(_messageList[0].Object);
-                        var o = bp != null && !bp.ForseFaction
-                                    ? bp.BaseBuilding
+                        var buildingPart = GetBuildingPart(_messageList[0].Object);
+                        var targetObject = buildingPart != null && !buildingPart.ForseFaction
+                                    ? buildingPart.BaseBuilding
                                     : _messageList[0].Object;
-                        if (o.isTarget)
+                        if (targetObject.isTarget)
                         {
                             WorldMissionController.MissionTarget target = null;
                             for (var i = 0; i < _worldMissionController.Targets.Length; i++)
                             {
-                                if (_worldMissionController.Targets[i].Target.Contains(o))
+                                if (_worldMissionController.Targets[i].Target.Contains(targetObject))
                                 {
                                     target = _worldMissionController.Targets[i];
                                     break;
@@ -161,14 +161,14 @@ namespace FightUI
                             {
                                 for (var i = 0; i < _worldMissionController.SecondaryTargets.Length; i++)
                                 {
-                                    if (_worldMissionController.SecondaryTargets[i].Target.Contains(o))
+                                    if (_worldMissionController.SecondaryTargets[i].Target.Contains(targetObject))
                                     {
                                         target = _worldMissionController.SecondaryTargets[i];
                                         break;
                                     }
                                 }
                             }
-                        MessageHead.text = Localizator.s(o.Name) + " "
+                        MessageHead.text = Localizator.s(targetObject.Name) + " "
                             + target.Target.Count(x => target.TargetAction == WorldMissionController.MissionTarget.ActionType.Save
                                                                               ? x.isActive
                                                                               : !x.isActive) + "/"
@@ -252,17 +252,17 @@ namespace FightUI
                 return;
             }
 
-            var bp = GetBuildingPart(_currentTarget);
-            var o = bp != null && !bp.ForseFaction
-                        ? bp.BaseBuilding
+            var buildingPart = GetBuildingPart(_currentTarget);
+            var targetObject = buildingPart != null && !buildingPart.ForseFaction
+                        ? buildingPart.BaseBuilding
                         : _currentTarget;
 
-            if (o.Name == "MapActiveObject")
+            if (targetObject.Name == "MapActiveObject")
             {
                 return;
             }
 
-            TargetName.text = Localizator.s(o.Name);
+            TargetName.text = Localizator.s(targetObject.Name);
             
             if (_currentTarget.faction == DestroybleObject.Faction.Friend)
             {
@@ -273,7 +273,7 @@ namespace FightUI
                 TargetName.color = SecondaryColor;
                 for (var i = 0; i < _worldMissionController.Targets.Length; i++)
                 {
-                    if (_worldMissionController.Targets[i].Target.Contains(o))
+                    if (_worldMissionController.Targets[i].Target.Contains(targetObject))
                     {
                         TargetName.color = TargetColor;
                         break;

@@ -24,11 +24,11 @@ namespace FightUI
                 return;
             }
 
-            var obj = Instantiate(Resources.Load<GameObject>("Prefab/Game/FightUI/WarningMessage"));
-            obj.transform.parent = FightUI.MainTransform;
+            var messageObject = Instantiate(Resources.Load<GameObject>("Prefab/Game/FightUI/WarningMessage"));
+            messageObject.transform.parent = FightUI.MainTransform;
             if (instance == null)
             {
-                instance = obj.GetComponent<WarningMessage>();
+                instance = messageObject.GetComponent<WarningMessage>();
                 instance.Hide();
             }
         }

@@ -154,9 +154,7 @@ namespace FightUI
             {
                 if (rowsList[i] == playerRow) continue;
 
-                var j = i;
-
-                seq.Join(rowsList[j].transform.DOLocalMoveY(rowsList[j].transform.localPosition.y - 70, lerpTime));
+                seq.Join(rowsList[i].transform.DOLocalMoveY(rowsList[i].transform.localPosition.y - 70, lerpTime));
             }
 
             seq
@@ -179,14 +177,14 @@ namespace FightUI
                     viewportHeight = viewport.rect.height / 2;
                 }
 
-                var p = -(playerRow.transform.localPosition.y + viewportHeight);
+                var scroll = -(playerRow.transform.localPosition.y + viewportHeight);
 
-                if (p < 0)
+                if (scroll < 0)
                 {
-                    p = 0;
+                    scroll = 0;
                 }
 
-                content.anchoredPosition = new Vector3(0, p);
+                content.anchoredPosition = new Vector3(0, scroll);
             }
         }
 
