@@ -73,7 +73,7 @@ public class TankController : MapActiveObject
 
 		tankSkin = GetComponent<TankSkinController>();
 
-		if (!isBot && HungarTutorial.GetStep() < 13)
+		if (!isBot && HungarTutorial.GetStep() < HungarTutorial.LastStep)
 		{
 			var cards = new int[] { -1 };
 			tankSkin.Init(cards);
@@ -153,9 +153,9 @@ public class TankController : MapActiveObject
 			return;
 		}
 
-		DestroybleObject obj = collision.gameObject.GetComponent<DestroybleObject>();
+		DestroybleObject hitObject = collision.gameObject.GetComponent<DestroybleObject>();
 
-		if (obj != null)
+		if (hitObject != null)
 		{
 			float totalDamage = collision.impulse.magnitude / 3000;
 
@@ -163,35 +163,35 @@ public class TankController : MapActiveObject
 
 			int direction = Vector3.Dot(
 				collision.impulse,
-				obj.transform.position - center
+				hitObject.transform.position - center
 			) > 0f ? -1 : 1;
 
-			if (obj.faction != DestroybleObject.Faction.Friend && obj.rigidbody == null)
+			if (hitObject.faction != DestroybleObject.Faction.Friend && hitObject.rigidbody == null)
 			{
-				good = obj.isActive;
+				good = hitObject.isActive;
 
 				if (Type == ObjectType.CurrentPlayer)
 				{
-					MapActiveObject m;
+					MapActiveObject target;
 
-					var pp = obj as DestroyblePart;
+					var part = hitObject as DestroyblePart;
 
-					if (pp != null)
+					if (part != null)
 					{
-						m = pp.TargetObject as MapActiveObject;
+						target = part.TargetObject as MapActiveObject;
 					}
 					else
 					{
-						m = obj as MapActiveObject;
+						target = hitObject as MapActiveObject;
 					}
 
-					if (m != null && m.health > 0)
+					if (target != null && target.health > 0)
 					{
 						TargetDamage.Show(totalDamage.ToString("F0"), collision.contacts[0].point, 1f);
 					}
 				}
 
-				obj.Hit(
+				hitObject.Hit(
 					totalDamage,
 					collision.contacts[0].point,
 					collision.impulse * direction,
@@ -199,7 +199,7 @@ public class TankController : MapActiveObject
 					Weapon.WeaponType.Ram
 				);
 
-				good = good && !obj.isActive;
+				good = good && !hitObject.isActive;
 
 				if (good)
 				{
@@ -214,7 +214,7 @@ public class TankController : MapActiveObject
 					collision.contacts[0].point,
 					collision.impulse * direction,
 					Random.value > 0.5f ? "Taran01" : "Taran02",
-					obj,
+					hitObject,
 					Weapon.WeaponType.Ram
 				);
 			}
@@ -519,11 +519,11 @@ public class TankController : MapActiveObject
 			return;
 		}
 
-		DestroybleObject obj = collider.GetComponent<DestroybleObject>();
+		DestroybleObject hitObject = collider.GetComponent<DestroybleObject>();
 
-		if (obj != null)
+		if (hitObject != null)
 		{
-			obj.Hit(1f, collider.bounds.center, rigidbody.velocity, this, Weapon.WeaponType.Ram);
+			hitObject.Hit(1f, collider.bounds.center, rigidbody.velocity, this, Weapon.WeaponType.Ram);
 		}
 	}
 

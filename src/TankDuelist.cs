@@ -641,7 +641,7 @@ public class TankDuelist : MonoBehaviour, ITankDuelist
 
                     if (localSpotsPoints.Count > 0)
                     {
-                        int n = 0;
+                        int nearest = 0;
                         float navDist = (transform.position - localSpotsPoints[0]).magnitude;
 
                         for (int i = 0; i < localSpotsPoints.Count; i++)
@@ -653,12 +653,12 @@ public class TankDuelist : MonoBehaviour, ITankDuelist
 
                             if (newDist < navDist)
                             {
-                                n = i;
+                                nearest = i;
                                 navDist = newDist;
                             }
                         }
 
-                        _moveTarget.position = localSpotsPoints[n];
+                        _moveTarget.position = localSpotsPoints[nearest];
                         _checkMoveTimer = 10f;
                     }
                     else

@@ -38,18 +38,18 @@ public class TaranControl : MonoBehaviour
             return;
         }
 
-        var obj = collision.gameObject.GetComponent< DestroybleObject >();
-        if (obj != null)
+        var hitObject = collision.gameObject.GetComponent< DestroybleObject >();
+        if (hitObject != null)
         {
             var damage = (collision.impulse.magnitude / 3000.0f) * 2.5f;
 
-            if (obj.faction != DestroybleObject.Faction.Friend && obj.rigidbody == null)
+            if (hitObject.faction != DestroybleObject.Faction.Friend && hitObject.rigidbody == null)
             {
-                var was = obj.isActive;
-                obj.Hit(damage, collision.contacts[0].point, collision.impulse * -1, _parent, Weapon.WeaponType.Ram);
-                was &= !obj.isActive;
+                var destroyed = hitObject.isActive;
+                hitObject.Hit(damage, collision.contacts[0].point, collision.impulse * -1, _parent, Weapon.WeaponType.Ram);
+                destroyed &= !hitObject.isActive;
 
-                if(was)
+                if(destroyed)
                     _rigidbody.AddForce(collision.impulse * -0.8f, ForceMode.Impulse);
             }
         }
