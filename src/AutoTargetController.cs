@@ -40,8 +40,8 @@ public class AutoTargetController : MonoBehaviour
     public static MapActiveObject GetTarget(Transform targetting, List<MapActiveObject> targets, float distance, MapActiveObject sender = null)
     {
         MapActiveObject result = null;
-        Vector3 t = new Vector3(targetting.forward.x, 0, targetting.forward.z);
-        t.Normalize();
+        Vector3 forward = new Vector3(targetting.forward.x, 0, targetting.forward.z);
+        forward.Normalize();
         float targetWeight = 90.0f;
         for (int i = 0; i < targets.Count; i++)
         {
@@ -54,17 +54,17 @@ public class AutoTargetController : MonoBehaviour
             {
                 if (Vector3.Dot(toTarget, targetting.forward) > 0)
                 {
-                    float fr = (1000 - toTarget.magnitude) / 1000;
-                    float maxAngle = 4 + 26 * fr * fr;
+                    float nearness = (1000 - toTarget.magnitude) / 1000;
+                    float maxAngle = 4 + 26 * nearness * nearness;
                     if (maxAngle < 1.0f)
                     {
                         maxAngle = 1.0f;
                     }
-                    float angle = Vector3.Angle(Vector3.Scale(toTarget, new Vector3(1, 0, 1)).normalized, t);
-                    float tw = (1 - 0.3f * fr) * angle;
-                    if (angle < maxAngle && tw < targetWeight)
+                    float angle = Vector3.Angle(Vector3.Scale(toTarget, new Vector3(1, 0, 1)).normalized, forward);
+                    float weight = (1 - 0.3f * nearness) * angle;
+                    if (angle < maxAngle && weight < targetWeight)
                     {
-                        targetWeight = tw;
+                        targetWeight = weight;
                         result = targets[i];
                     }
                 }
@@ -107,8 +107,7 @@ public class AutoTargetController : MonoBehaviour
         }
         NearTargets.Clear();
         VisibleTargets.Clear();
-        MapActiveObject newTarget = null;
-        MapActiveObject fTarget = GetPlayerTargets(_playerAutotargetDistance, targetingTransform ?? _playerTargetting);
+        MapActiveObject foundTarget = GetPlayerTargets(_playerAutotargetDistance, targetingTransform ?? _playerTargetting);
         if (!resetTarget)
         {
             if (PlayerCurrentTarget != null && !NearTargets.Contains(PlayerCurrentTarget))
@@ -116,9 +115,9 @@ public class AutoTargetController : MonoBehaviour
                 NearTargets.Add(PlayerCurrentTarget);
             }
         }
-        else if (fTarget != null)
+        else if (foundTarget != null)
         {
-            PlayerCurrentTarget = fTarget;
+            PlayerCurrentTarget = foundTarget;
             PlayerCurrentTargetOffset = Vector3.zero;
         }
     }
@@ -129,8 +128,8 @@ public class AutoTargetController : MonoBehaviour
         MapActiveObject result = null;
         NearTargets.Clear();
         VisibleTargets.Clear();
-        Vector3 t = new Vector3(targetingTransform.forward.x, 0, targetingTransform.forward.z);
-        t.Normalize();
+        Vector3 forward = new Vector3(targetingTransform.forward.x, 0, targetingTransform.forward.z);
+        forward.Normalize();
         float targetWeight = 90.0f;
         for (int i = 0; i < targets.Count; i++)
         {
@@ -155,22 +154,22 @@ public class AutoTargetController : MonoBehaviour
 
                     toTarget = Vector3.Scale(toTarget, new Vector3(1, 0, 1));
 
-                    float fr = (1000 - toTarget.magnitude) / 1000;
-                    float maxAngle = 4 + 26 * fr * fr;
+                    float nearness = (1000 - toTarget.magnitude) / 1000;
+                    float maxAngle = 4 + 26 * nearness * nearness;
                     if (maxAngle < 1.0f)
                     {
                         maxAngle = 1.0f;
                     }
-                    float angle = Vector3.Angle(Vector3.Scale(toTarget, new Vector3(1, 0, 1)).normalized, t);
-                    float tw = (1 - 0.3f * fr) * angle;
+                    float angle = Vector3.Angle(Vector3.Scale(toTarget, new Vector3(1, 0, 1)).normalized, forward);
+                    float weight = (1 - 0.3f * nearness) * angle;
                     if (angle < maxAngle)
                     {
                         NearTargets.Add(targets[i]);
                         if (targets[i].faction != DestroybleObject.Faction.Friend &&
-                            tw < 1f &&
-                            tw < targetWeight)
+                            weight < 1f &&
+                            weight < targetWeight)
                         {
-                            targetWeight = tw;
+                            targetWeight = weight;
                             result = targets[i];
                         }
                     }
