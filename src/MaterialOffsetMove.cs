@@ -7,7 +7,6 @@ public class MaterialOffsetMove : MonoBehaviour
 
     private void Awake()
     {
-        MeshRenderer renderer = GetComponent<MeshRenderer>();
         if (Material == null)
         {
             enabled = false;

@@ -45,7 +45,7 @@ public class TankCameraControll : MonoBehaviour, IBeginDragHandler, IEndDragHand
         {
             zoomIsActive = value;
             if (onZoomChange != null)
-                this.onZoomChange(value);
+                onZoomChange(value);
         }
 
     }
@@ -235,8 +235,6 @@ public class TankCameraControll : MonoBehaviour, IBeginDragHandler, IEndDragHand
 
     private void FollowRotation()
     {
-        var sourceForward = _cameraRotation.forward;
-
         Vector3 followUp = _followTarget.up;
 
         float angle = Vector3.Dot(_followTarget.up, Vector3.up);

@@ -209,9 +209,7 @@ public class TankPhysics : MonoBehaviour
 			}
 		}
 
-		float moveDir = 0f;
-
-		moveDir = dir.y;
+		float moveDir = dir.y;
 		
 		int groundedWheels = 0;
 		

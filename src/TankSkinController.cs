@@ -58,13 +58,13 @@ public class TankSkinController : MonoBehaviour
 	}
 	public bool IsVisible()
 	{
-		if (this.meshes == null || this.meshes.Count == 0)
+		if (meshes == null || meshes.Count == 0)
 		{
 			return true;
 		}
-		for (int i = 0; i < this.meshes.Count; i++)
+		for (int i = 0; i < meshes.Count; i++)
 		{
-			if (this.meshes[i].isVisible)
+			if (meshes[i].isVisible)
 			{
 				return true;
 			}

@@ -159,8 +159,7 @@ public class WeaponController : MonoBehaviour
 
 		if (weapon.Autotarget)
 		{
-			MapActiveObject target = null;
-			target = AutoTargetController.CheckTargetByTransform(targetingTransform, machine.faction);
+			MapActiveObject target = AutoTargetController.CheckTargetByTransform(targetingTransform, machine.faction);
 
 			if (target != null)
 			{

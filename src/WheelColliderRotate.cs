@@ -10,13 +10,13 @@ public class WheelColliderRotate : MonoBehaviour
     {
         WheelCollider.GetWorldPose(out _position, out _quaternion);
 
-        this.transform.position = _position;
-        this.transform.rotation = _quaternion;
+        transform.position = _position;
+        transform.rotation = _quaternion;
 
-        Vector3 newAngle = this.transform.localEulerAngles;
+        Vector3 newAngle = transform.localEulerAngles;
 
         newAngle.y += WheelCollider.transform.localEulerAngles.y;
 
-        this.transform.localEulerAngles = newAngle;
+        transform.localEulerAngles = newAngle;
     }
 }
